@@ -1,0 +1,9 @@
+namespace Veldafen.Services.Aws.Lambdas
+{
+    public class ILambdaRequest
+    {
+        public ILambdaRequest()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Veldafen.Site.CurrentSite.Interfaces
+{
+    public interface ICurrentSiteDeleter
+    {
+        void Execute();
+    }
+}

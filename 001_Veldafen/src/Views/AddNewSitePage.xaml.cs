@@ -1,0 +1,14 @@
+using Xamarin.Forms.Xaml;
+
+namespace Veldafen.Views
+{
+    [XamlFilePath("Views/AddNewSitePage.xaml")]
+    public partial class AddNewSitePage : Xamarin.Forms.ContentPage
+    {
+        public AddNewSitePage()
+        {
+            // Builds the XAML tree, where Prism autowiring sets the BindingContext.
+            InitializeComponent();
+        }
+    }
+}

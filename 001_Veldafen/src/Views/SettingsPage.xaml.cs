@@ -1,0 +1,21 @@
+using Prism.Navigation;
+using Xamarin.Forms;
+using Veldafen.ViewModels;
+using Veldafen.ViewModels.DataEntry;
+using Veldafen.Dependencies;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+
+namespace Veldafen.Views
+{
+    public partial class SettingsPage : ContentPage
+    {
+        public SettingsPage()
+        {
+            InitializeComponent();
+
+            // The XAML draws its own VeldafenNavBar with a back button, so the stock bar is
+            // hidden.
+            NavigationPage.SetHasNavigationBar(this, false);
+        }
+    }
+}

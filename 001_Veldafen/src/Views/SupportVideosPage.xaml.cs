@@ -1,0 +1,24 @@
+using Veldafen.Views.Resources.Languages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Veldafen.Views.CustomRenderers;
+using Xamarin.CommunityToolkit.UI.Views;
+
+namespace Veldafen.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SupportVideosPage : ContentPage
+    {
+        /// <summary>
+        /// Video visibility toggles bind to the page BindingContext; the code-behind sets none.
+        /// </summary>
+        public SupportVideosPage()
+        {
+            InitializeComponent();
+            // Shows the navigation bar for this page; the title comes from the XAML Title binding
+            // to a localized string.
+            NavigationPage.SetHasNavigationBar(this, true);
+           
+        }
+    }
+}

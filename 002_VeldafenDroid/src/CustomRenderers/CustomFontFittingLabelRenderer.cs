@@ -1,0 +1,22 @@
+using Android.Content;
+using Android.Widget;
+using Xamarin.Forms.Platform.Android;
+
+namespace Veldafen.Droid.CustomRenderers
+{
+	public class CustomFontFittingLabelRenderer : LabelRenderer
+	{
+		public CustomFontFittingLabelRenderer(Context context) : base(context)
+		{
+		}
+
+		protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Label> e)
+		{
+			base.OnElementChanged(e);
+
+			// Uniform autosizing scales the text to fit the label using the platform's default
+			// size range.
+			Control.SetAutoSizeTextTypeWithDefaults(AutoSizeTextType.Uniform);
+		}
+	}
+}
