@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Veldafen.DependencyInjection;
 using Veldafen.DependencyInjection.Interfaces;
 using Veldafen.Helpers;
-using Veldafen.Models.Github;
 using Veldafen.ViewModels.Controller.ControllerPage;
 using Veldafen.ViewModels.MainPage.WhatsNew;
 using Veldafen.ViewModels.Sites.SitesPage;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Veldafen.Helpers;
 using Veldafen.Services.Constants;
-using Veldafen.Utilities;
 using Prism.Navigation;
 using Prism.Services;
 using Xamarin.Essentials.Interfaces;

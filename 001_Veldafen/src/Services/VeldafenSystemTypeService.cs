@@ -59,7 +59,7 @@ namespace Veldafen.Services
             }
             else
             {
-                Globals.VeldafenSystemType = controllersAreMixed ? VeldafenSystemType.VeldafenMixed : VeldafenSystemType.VeldafenOne;
+                Globals.VeldafenSystemType = controllersAreMixed ? VeldafenSystemType.VeldafenOneAndTwoMixed : VeldafenSystemType.VeldafenOne;
                 analyticsEventData.EventType = controllersAreMixed ? "Veldafen Mixed System Type" : "Veldafen One System Type"; 
             }
 

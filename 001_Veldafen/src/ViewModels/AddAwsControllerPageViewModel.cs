@@ -144,7 +144,7 @@ namespace Veldafen.ViewModels
             RaisePropertyChanged(nameof(SitesList));
         }
 
-        public void OnChangeSelectedSiteTo(Site currentSite)
+        public void OnChangeSelectedSiteTo(Models.Sites.Site currentSite)
         {
             // The passed site is ignored. The match is by CurrentSiteName, and with duplicate
             // names the first one wins. An empty list or no match gives null, and OnSelectSite

@@ -1,12 +1,10 @@
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
-using Veldafen.Menu;
 using Veldafen.Services;
 using System.Threading.Tasks;
 using Veldafen.Services.Browser;
-using Veldafen.Services.AWS;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 
 namespace Veldafen.ViewModels
 {

@@ -12,7 +12,7 @@ using Veldafen.Models;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Data;
 using Veldafen.Services.Errors;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.Views;
 using Veldafen.Views.Resources.Languages;
 using Plugin.Settings;

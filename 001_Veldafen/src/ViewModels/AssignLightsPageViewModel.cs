@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
-using Veldafen.Extensions;
 using Veldafen.Models;
 using Veldafen.Services;
 using Veldafen.Services.CommandHandlers.Interfaces;

@@ -9,7 +9,7 @@ using Veldafen.Models;
 using Veldafen.Services;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Data;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

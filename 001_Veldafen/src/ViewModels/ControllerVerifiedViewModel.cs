@@ -1,9 +1,8 @@
 using Veldafen.Helpers;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
-using Xamarin.CommunityToolkit.Helpers;
 
 namespace Veldafen.ViewModels
 {

@@ -5,7 +5,7 @@ using Veldafen.Models;
 using Veldafen.Models.Controller;
 using Veldafen.Services;
 using Veldafen.Services.Constants;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.Views.Resources.Languages;
 using Prism.Commands;
 using Prism.Events;

@@ -8,7 +8,6 @@ using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using Veldafen.Models;
-using Prism.Common;
 
 namespace Veldafen.ViewModels
 {

@@ -4,19 +4,17 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Essential.Localization;
 using Veldafen.Models;
 using Veldafen.Services;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Data;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.Views;
 using Veldafen.Views.Resources.Languages;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;
-using Xamarin.CommunityToolkit.ObjectModel;
 
 namespace Veldafen.ViewModels
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using Veldafen.Models;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Data;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.Views.Resources.Languages;
 using Prism.Commands;
 using Prism.Events;

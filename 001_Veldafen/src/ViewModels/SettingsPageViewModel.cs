@@ -15,7 +15,6 @@ using Veldafen.Services.Errors;
 using Veldafen.Site.CurrentSite.Interfaces;
 using Veldafen.Views.Resources.Languages;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;

@@ -1,6 +1,5 @@
 using Veldafen.Services;
-using Veldafen.Services.AWS;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

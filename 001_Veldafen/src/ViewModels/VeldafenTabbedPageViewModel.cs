@@ -4,7 +4,7 @@ using Veldafen.Models.Controller;
 using Veldafen.Services;
 using Veldafen.Services.Aws;
 using Veldafen.Services.Constants;
-using Veldafen.Services.ControllerCommunication;
+using Veldafen.Services.ControllerCommunication.Service;
 using Veldafen.Services.Data.Controller;
 using Veldafen.Services.Errors;
 using Veldafen.Services.State.Interfaces;

@@ -1,16 +1,12 @@
 using System;
 using System.Threading.Tasks;
-using Essential.Bluetooth.Shared.Abstractions;
-using Veldafen.Interfaces.Utilities;
 using Veldafen.Models.Sites;
 using Veldafen.Services.Analytics;
 using Veldafen.Services.Aws.Lambdas;
 using Veldafen.Services.Browser;
-using Veldafen.Services.Bugsnag.Interfaces;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Errors;
 using Veldafen.Site.CurrentSite.Interfaces;
-using Veldafen.Utilities.UserRoles;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;

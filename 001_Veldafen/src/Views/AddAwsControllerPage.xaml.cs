@@ -1,5 +1,4 @@
 using Veldafen.ViewModels;
-using Veldafen.ViewModels.Interfaces;
 using Veldafen.Views.Behaviors;
 using Prism.Behaviors;
 using Prism.Mvvm;

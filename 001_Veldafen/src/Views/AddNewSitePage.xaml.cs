@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Veldafen.Views
 {
-    [XamlFilePath("Views/AddNewSitePage.xaml")]
     public partial class AddNewSitePage : Xamarin.Forms.ContentPage
     {
         public AddNewSitePage()

@@ -6,8 +6,6 @@ using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.CommunityToolkit.UI.Views.Options;
-using Xamarin.CommunityToolkit.UI.Views;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Veldafen.ViewModels;

@@ -1,18 +1,15 @@
-using Veldafen.AWSModels;
 using Plugin.Messaging;
 using Xamarin.Forms;
 using Veldafen.Helpers;
 using Veldafen.Models;
-using Veldafen.Services.Veldafen;
 using Xamarin.Forms.PlatformConfiguration;
 using Prism.Events;
-using Veldafen.Events;
-using Veldafen.Services.Events;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Veldafen.Views.Behaviors;
 using Veldafen.Views.Resources.Languages;
 using Veldafen.Views.UserControls;
 using Prism.Behaviors;
+using EventToCommandBehavior = Prism.Behaviors.EventToCommandBehavior;
 
 namespace Veldafen.Views
 {

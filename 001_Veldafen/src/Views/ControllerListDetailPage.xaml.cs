@@ -17,7 +17,7 @@ namespace Veldafen.Views
 
             // The page's own NewVeldafenHeaderGrid supplies the title and back command, so the
             // platform navigation bar is hidden.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

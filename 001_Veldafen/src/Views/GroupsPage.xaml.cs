@@ -1,5 +1,4 @@
 using System;
-using Veldafen.Mobile.Helpers;
 using Veldafen.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

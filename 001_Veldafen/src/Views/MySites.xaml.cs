@@ -1,4 +1,3 @@
-using Veldafen.Domain.Local_Objects;
 using Veldafen.ViewModels;
 using Prism.Navigation;
 using Xamarin.Forms;

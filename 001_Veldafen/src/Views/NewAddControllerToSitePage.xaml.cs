@@ -15,7 +15,7 @@ namespace Veldafen.Views
         {
             InitializeComponent();
             // Hides the navigation bar so the page shows only its own layout.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

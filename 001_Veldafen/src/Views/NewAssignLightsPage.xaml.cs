@@ -3,7 +3,6 @@ namespace Veldafen.Views
     using Veldafen.Views.Resources.Languages;
     using Veldafen.ViewModels;
     using Prism;
-    using Prism.Logging;
     using Prism.Navigation;
     using Xamarin.Essentials;
     using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Veldafen.Views.Cells;
 using Xamarin.Forms;
 using Prism.Behaviors;
 using Veldafen.Views.UserControls;
@@ -19,7 +18,7 @@ namespace Veldafen.Views
             {
                 // nameof yields just "IsRefreshActive", so this binds to the view model's property
                 // of that name.
-                SetBinding(IsBusyProperty, nameof(Groups.IsRefreshActive));
+                this.SetBinding(IsBusyProperty, nameof(Groups.IsRefreshActive));
             }
         }
     }

@@ -11,7 +11,7 @@ namespace Veldafen.Views {
             InitializeComponent();
             // The page hides the stock navigation bar because the XAML draws its own bar with the
             // flyout button.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

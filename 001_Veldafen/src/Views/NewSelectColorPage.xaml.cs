@@ -1,6 +1,5 @@
 using Plugin.Connectivity;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Navigation;
 using Xamarin.Essentials;
 using Unity;

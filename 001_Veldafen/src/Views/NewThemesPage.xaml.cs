@@ -1,4 +1,3 @@
-using Veldafen.Constants;
 using Veldafen.Models;
 using Veldafen.ViewModels;
 using System;
@@ -22,7 +21,7 @@ namespace Veldafen.Views
             {
                 // Only on iOS does the page's own IsBusy follow the view model's IsBusy; on other
                 // platforms it stays unbound.
-                SetBinding(IsBusyProperty, "IsBusy");
+                this.SetBinding(IsBusyProperty, "IsBusy");
             };
 
         }

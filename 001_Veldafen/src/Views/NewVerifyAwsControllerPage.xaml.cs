@@ -26,7 +26,7 @@ namespace Veldafen.Views
             this.InitializeComponent();
 
             // Keeps the navigation bar visible so the user can back out of verification.
-            NavigationPage.SetHasNavigationBar(this, true);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, true);
         }
     }
 }

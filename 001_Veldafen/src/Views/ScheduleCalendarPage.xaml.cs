@@ -15,7 +15,7 @@ namespace Veldafen.Views
         {
             InitializeComponent();
             // The XAML supplies its own nav bar.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
             // On iOS the page's own IsBusy tracks the view model, so the platform busy indicator
             // shows too; other platforms rely on the overlay.

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Veldafen.Views
 {
-    [XamlFilePath("Views/ScheduleDetailsPage.xaml")]
     public partial class ScheduleDetailsPage : ContentPage
     {
         public ScheduleDetailsPage()

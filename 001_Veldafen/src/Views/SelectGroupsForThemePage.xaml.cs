@@ -14,7 +14,7 @@ namespace Veldafen.Views
 
             // Hides the platform navigation bar; the page draws its own back button with
             // VeldafenNavBar.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

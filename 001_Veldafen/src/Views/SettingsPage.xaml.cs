@@ -1,8 +1,6 @@
 using Prism.Navigation;
 using Xamarin.Forms;
 using Veldafen.ViewModels;
-using Veldafen.ViewModels.DataEntry;
-using Veldafen.Dependencies;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace Veldafen.Views
@@ -15,7 +13,7 @@ namespace Veldafen.Views
 
             // The XAML draws its own VeldafenNavBar with a back button, so the stock bar is
             // hidden.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Veldafen.Views
 			InitializeComponent();
 			// Hides the system navigation bar; the XAML draws its own VeldafenNavBar with a back
 			// button.
-			NavigationPage.SetHasNavigationBar(this, false);
+			Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using Veldafen.Views.Resources.Languages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Veldafen.Views.CustomRenderers;
-using Xamarin.CommunityToolkit.UI.Views;
 
 namespace Veldafen.Views
 {

@@ -1,5 +1,6 @@
 using Veldafen.Services.ViewHelpers;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
 using Veldafen.Views.CustomRenderers;

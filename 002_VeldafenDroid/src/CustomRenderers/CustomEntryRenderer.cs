@@ -5,6 +5,8 @@ using Android.Text;
 using Xamarin.Forms.Platform.Android;
 using CustomRenderer = Veldafen.Droid.CustomRenderers.CustomEntryRenderer;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(CustomRenderer))]
+
 namespace Veldafen.Droid.CustomRenderers
 {
 	public class CustomEntryRenderer : EntryRenderer

@@ -2,6 +2,8 @@ using Android.Content;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Veldafen.Views.CustomRenderers.CustomFontFittingLabel), typeof(Veldafen.Droid.CustomRenderers.CustomFontFittingLabelRenderer))]
+
 namespace Veldafen.Droid.CustomRenderers
 {
 	public class CustomFontFittingLabelRenderer : LabelRenderer

@@ -5,6 +5,8 @@ using Veldafen.Views.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomScrollView), typeof(Veldafen.Droid.CustomRenderers.CustomScrollViewRendererAndroid))]
+
 namespace Veldafen.Droid.CustomRenderers
 {
 	public class CustomScrollViewRendererAndroid : ScrollViewRenderer

@@ -10,6 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static Android.Widget.SeekBar;
 
+[assembly: ExportRenderer(typeof(SliderReleasedSlider), typeof(Veldafen.Droid.CustomRenderers.SliderReleasedSliderDroid))]
+
 namespace Veldafen.Droid.CustomRenderers
 {
 	public class SliderReleasedSliderDroid : SliderRenderer

@@ -5,6 +5,8 @@ using Veldafen.Views.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TouchUpDownButton), typeof(Veldafen.Droid.CustomRenderers.TouchUpDownButtonRenderer))]
+
 namespace Veldafen.Droid.CustomRenderers
 {
 	public class TouchUpDownButtonRenderer : ButtonRenderer

@@ -4,6 +4,10 @@ using Android.Util;
 using Xamarin.Forms.Platform.Android;
 using Android.Widget;
 using AndroidX.Core.Widget;
+
+[assembly: Xamarin.Forms.ResolutionGroupName("Veldafen")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(Veldafen.Droid.Effects.TextResizeEffect), "TextResizeEffect")]
+
 namespace Veldafen.Droid.Effects
 {
 	public class TextResizeEffect : PlatformEffect

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Veldafen.Models.Controller;
 using Veldafen.Services.CommandHandlers.Interfaces;
-using Veldafen.Services.ControllerCommunication;
+using Veldafen.Services.ControllerCommunication.Service;
 using Veldafen.Services.Data;
 using Veldafen.Services.Data.Controller;
 

@@ -21,13 +21,13 @@ namespace Veldafen.Services.Factories
         private readonly IZeroConfService _zeroConfService;
         private readonly IPageDialogService _pageDialogService;
         private readonly IEventAggregator _eventAggregator;
-        private readonly Veldafen.Services.ControllerCommunication.IControllerCommunicationService _controllerCommunicationService;
+        private readonly Veldafen.Services.ControllerCommunication.Service.IControllerCommunicationService _controllerCommunicationService;
 
         public ControllerLoadingStrategyFactory(IAuthenticationData authenticationData, 
             IControllerCommAndData controllerCommAndData, 
             IVeldafenRepository veldafenRepository,
             IZeroConfService zeroConfService, IPageDialogService pageDialogService,
-            IEventAggregator eventAggregator, Veldafen.Services.ControllerCommunication.IControllerCommunicationService controllerCommunicationService)
+            IEventAggregator eventAggregator, Veldafen.Services.ControllerCommunication.Service.IControllerCommunicationService controllerCommunicationService)
         {
             _authenticationData = authenticationData;
             _controllerCommAndData = controllerCommAndData;

@@ -4,8 +4,6 @@ using Veldafen.Models;
 using Veldafen.Models.Controller;
 using Veldafen.Services.Connectivity;
 using Veldafen.Services.Constants;
-using Veldafen.Services.Controller;
-using Veldafen.Services.ControllerCommunication;
 using Veldafen.Services.ControllerCommunication.Service;
 using Veldafen.Services.Data;
 using Veldafen.Services.StatusTracker;

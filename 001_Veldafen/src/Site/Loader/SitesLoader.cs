@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Veldafen.Models;
+using Veldafen.Models.Sites;
 using Veldafen.Services.Aws.Cognito;
 using Veldafen.Services.Aws.Lambdas;
 using Veldafen.Services.Constants;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using Veldafen.Models;
+using Veldafen.Models.Sites;
 using Veldafen.Services.Aws.Cognito;
 using Veldafen.Services.Aws.Lambdas;
 using Veldafen.Services.Constants;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Veldafen.Models.Controller;
-using Veldafen.ViewModels.Controller.ControllerPage.Sync;
 
 namespace Veldafen.Site.Sync
 {

@@ -23,7 +23,6 @@ using Veldafen.Services;
 using Veldafen.Services.Media;
 using Veldafen.ViewModels.ThemeDetailsPage.ActionFactory;
 using Veldafen.ViewModels.ThemeDetailsPage.Actions;
-using Veldafen.Views.BusyPage;
 
 namespace Veldafen.ViewModels.ThemeDetailsPage
 {

@@ -3,7 +3,6 @@ using Veldafen.Views.Resources.Languages;
 using Prism.Mvvm;
 using Prism.Services.Dialogs;
 
-using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
 
 namespace Veldafen.Views.Dialogs

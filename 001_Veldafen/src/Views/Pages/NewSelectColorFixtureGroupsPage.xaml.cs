@@ -14,7 +14,7 @@ namespace Veldafen.Views.Pages
             InitializeComponent();
             // Hides the system navigation bar; the XAML header grid supplies the title and back
             // action instead.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Veldafen.ViewModels;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using MQTTnet;
-using MQTTnet.Client;
 
 namespace Veldafen.Services.Aws.WebSocket
 {
@@ -15,14 +14,14 @@ namespace Veldafen.Services.Aws.WebSocket
         /// </summary>
         event EventHandler<MqttApplicationMessageReceivedEventArgs> ApplicationMessageReceived;
 
-        Task<MqttClientConnectResult> ConnectAsync(IMqttClientOptions options);
+        Task<MqttClientConnectResult> ConnectAsync(MqttClientOptions options);
         Task DisconnectAsync();
         void Dispose();
         Task PublishAsync(string topic, string payload);
         /// <summary>
         /// The handler passed when subscribing should be the same one passed when unsubscribing.
         /// </summary>
-        Task<IList<MqttSubscribeResult>> SubscribeAsync(string topic, EventHandler<MqttApplicationMessageReceivedEventArgs> messageReceivedAction);
-        Task UnsubscribeAsync(string topic, EventHandler<MqttApplicationMessageReceivedEventArgs> messageReceivedAction);
+        Task<MqttClientSubscribeResult> SubscribeAsync(string topic, Func<MqttApplicationMessageReceivedEventArgs, Task> messageReceivedAction);
+        Task UnsubscribeAsync(string topic, Func<MqttApplicationMessageReceivedEventArgs, Task> messageReceivedAction);
     }
 }

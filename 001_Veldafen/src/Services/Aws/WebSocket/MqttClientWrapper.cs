@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Diagnostics;
 using MQTTnet.Protocol;
 using Veldafen.Services.Aws.WebSocket.Partial;
@@ -10,7 +9,7 @@ using Veldafen.Services.Aws.WebSocket.Partial;
 namespace Veldafen.Services.Aws.WebSocket
 {
     /// <summary>
-    /// Wraps one MQTTnet client created with the WebSocket4Net adapter. Each call logs to the
+    /// Wraps one MQTTnet client, which has its own WebSocket transport. Each call logs to the
     /// console, then delegates.
     /// </summary>
     public class MqttClientWrapper : IMqttClientWrapper
@@ -25,11 +24,11 @@ namespace Veldafen.Services.Aws.WebSocket
         {
             System.Console.WriteLine( $"===> {GetType().Name}.MqttClientWrapper: ctor" );
 
-            var mqttFactory = new MqttFactory();
-            _mqttClient = mqttFactory.CreateMqttClient( new MqttNetLogger( null ), new WebSocket4NetMqttClientAdapterFactory() );
+            var mqttFactory = new MqttClientFactory();
+            _mqttClient = mqttFactory.CreateMqttClient();
         }
 
-        public async Task<MqttClientConnectResult> ConnectAsync( IMqttClientOptions options )
+        public async Task<MqttClientConnectResult> ConnectAsync( MqttClientOptions options )
         {
             System.Console.WriteLine( $"===> {GetType().Name}.ConnectAsync" );
             return await _mqttClient.ConnectAsync( options );
@@ -55,25 +54,25 @@ namespace Veldafen.Services.Aws.WebSocket
 
             // QoS 1 means the broker may deliver the payload more than once. It is not retained,
             // so later subscribers never see it.
-            await _mqttClient.PublishAsync( topic, payload, MqttQualityOfServiceLevel.AtLeastOnce, false );
+            await _mqttClient.PublishStringAsync( topic, payload, MqttQualityOfServiceLevel.AtLeastOnce, false );
         }
 
-        public async Task<IList<MqttSubscribeResult>> SubscribeAsync( string topic, EventHandler<MqttApplicationMessageReceivedEventArgs> messageReceivedAction )
+        public async Task<MqttClientSubscribeResult> SubscribeAsync( string topic, Func<MqttApplicationMessageReceivedEventArgs, Task> messageReceivedAction )
         {
             System.Console.WriteLine( $"===> {GetType().Name}.SubscribeAsync" );
 
             // The handler is attached before subscribing, so a message arriving as soon as the
             // subscription lands still reaches it. Each subscribe needs a matching unsubscribe
             // with the same delegate, or the handler stays attached for later messages.
-            _mqttClient.ApplicationMessageReceived += messageReceivedAction;
+            _mqttClient.ApplicationMessageReceivedAsync += messageReceivedAction;
             return await _mqttClient.SubscribeAsync( topic );
         }
 
-        public async Task UnsubscribeAsync( string topic, EventHandler<MqttApplicationMessageReceivedEventArgs> messageReceivedAction )
+        public async Task UnsubscribeAsync( string topic, Func<MqttApplicationMessageReceivedEventArgs, Task> messageReceivedAction )
         {
             System.Console.WriteLine( $"===> {GetType().Name}.UnsubscribeAsync" );
 
-            _mqttClient.ApplicationMessageReceived -= messageReceivedAction;
+            _mqttClient.ApplicationMessageReceivedAsync -= messageReceivedAction;
             await _mqttClient.UnsubscribeAsync( topic );
         }
     }

@@ -4,7 +4,6 @@ using Amazon.CognitoIdentity.Model;
 using Veldafen.Services.Aws.Lambdas.SecureMqttPublish;
 using Veldafen.Services.Aws.WebSocket.Partial;
 using MQTTnet;
-using MQTTnet.Client;
 
 namespace Veldafen.Services.Aws.WebSocket
 {
@@ -21,7 +20,7 @@ namespace Veldafen.Services.Aws.WebSocket
 
         private readonly IMqttClientWrapper _mqttClientWrapper;
         private readonly ISecureMqttPublish _secureMqttPublish;
-        private IMqttClientOptions _mqttClientOptions;
+        private MqttClientOptions _mqttClientOptions;
         internal SigV4Parameters SigV4Parameters;
         internal string ClientId;
         private string _responseData;
@@ -86,7 +85,7 @@ namespace Veldafen.Services.Aws.WebSocket
             {
                 var currentRequestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // Options and the signed URL are rebuilt only when first needed or once
-                // CommunicationTimeout has passed since they were built. The difference is in
+                // Timeout has passed since they were built. The difference is in
                 // whole seconds, scaled to milliseconds, so 12 s becomes 12000.
                 if ( _mqttClientOptions is null || MqttConnectionExpired( ( currentRequestTimeStamp - _mqttRequestTimeStamp ) * 1000 ) )
                 {
@@ -94,10 +93,11 @@ namespace Veldafen.Services.Aws.WebSocket
                     _requestUrl = SigV4Util.GetSignedUrl( SigV4Parameters );
 
                     _mqttClientOptions = new MqttClientOptionsBuilder()
-                            .WithWebSocketServer( _requestUrl )
+                            .WithWebSocketServer( o => o.WithUri( _requestUrl ) )
                             .WithClientId( ClientId )
                             .WithCleanSession()
-                            .WithTls()
+                            .WithTlsOptions( o => o.UseTls() )
+                            .WithTimeout( TimeSpan.FromSeconds( 10 ) )
                             .Build();
 
                     _mqttRequestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -115,11 +115,12 @@ namespace Veldafen.Services.Aws.WebSocket
         /// The first reply detaches this handler, so later messages on the topic stop updating the
         /// response.
         /// </summary>
-        private void MqttMessageReceivedAsync( object sender, MqttApplicationMessageReceivedEventArgs e )
+        private Task MqttMessageReceivedAsync( MqttApplicationMessageReceivedEventArgs e )
         {
             async Task fireAndForget() => await _mqttClientWrapper.UnsubscribeAsync( e.ApplicationMessage.Topic, MqttMessageReceivedAsync );
             Task.Run( fireAndForget ); // Fire and forget async call
             _responseData = e.ApplicationMessage.ConvertPayloadToString();
+            return Task.CompletedTask;
         }
 
         private async Task WaitForControllerResponseOrTimeout()
@@ -128,7 +129,7 @@ namespace Veldafen.Services.Aws.WebSocket
             _responseData = null;
 
             // Time is counted by adding TICKS each pass, not by the clock. With a 10 s
-            // CommunicationTimeout, that is at most 100 waits of 100 ms.
+            // Timeout, that is at most 100 waits of 100 ms.
             for ( var millisecondsPassed = (long) 0;
                   string.IsNullOrEmpty( _responseData ) && !MqttConnectionExpired( millisecondsPassed );
                   millisecondsPassed += TICKS )
@@ -140,7 +141,7 @@ namespace Veldafen.Services.Aws.WebSocket
         /// <summary>
         /// Reads _mqttClientOptions, so it is valid only after ConnectAsync has built them.
         /// </summary>
-        private bool MqttConnectionExpired( long timePassedInMilliSeconds ) => timePassedInMilliSeconds >= _mqttClientOptions.CommunicationTimeout.TotalMilliseconds;
+        private bool MqttConnectionExpired( long timePassedInMilliSeconds ) => timePassedInMilliSeconds >= _mqttClientOptions.Timeout.TotalMilliseconds;
 
         private async Task DisconnectAsync()
         {

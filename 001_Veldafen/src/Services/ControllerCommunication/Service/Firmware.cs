@@ -72,7 +72,7 @@ namespace Veldafen.Services.ControllerCommunication.Service
 
 			try
 			{
-				// Returns null without any request for Unknown or Lxzdc controllers and for
+				// Returns null without any request for classic Veldafen or Lxzdc controllers and for
 				// controllers already marked not responding.
 				if (IsARespondingVeldafenTwoController(controller))
 				{
@@ -106,9 +106,9 @@ namespace Veldafen.Services.ControllerCommunication.Service
 
 		static bool IsARespondingVeldafenTwoController(VeldafenController controller)
 		{
-			// Only controllers of a known type other than Lxzdc, and still responding, accept
+			// Only Lxtwo controllers (neither classic Veldafen nor Lxzdc), still responding, accept
 			// these commands.
-			return controller.VeldafenControllerType != ControllerType.Unknown && controller.VeldafenControllerType != ControllerType.Lxzdc && controller.IsResponding;
+			return controller.VeldafenControllerType != ControllerType.Veldafen && controller.VeldafenControllerType != ControllerType.Lxzdc && controller.IsResponding;
 		}
 
 		public async Task<VeldafenFirmware> GetVersionsAsync(VeldafenController controller)

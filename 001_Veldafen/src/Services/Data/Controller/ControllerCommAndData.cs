@@ -1,7 +1,7 @@
 using Veldafen.Models;
 using Veldafen.Models.Controller;
 using Veldafen.Models.EventData;
-using Veldafen.Services.ControllerCommunication;
+using Veldafen.Services.ControllerCommunication.Service;
 using Veldafen.Services.Data.AuthenticationData;
 using Veldafen.Services.Database;
 using Veldafen.Services.Discovery;

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 
 using Veldafen.Models.Sites.Sharing;
+using HandleSiteShare = Veldafen.Models.Sites.Sharing.HandleSiteShare;
 
 namespace Veldafen.Site.Sharing.Handler
 {

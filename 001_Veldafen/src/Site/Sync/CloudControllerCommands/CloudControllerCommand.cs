@@ -41,11 +41,11 @@ namespace Veldafen.Site.Sync.CloudControllerCommands
         {
             InitResponses();
 
-            // Controllers whose type is below Juno are skipped and add no response; AddToResponses
-            // can be called from several tasks at once.
+            // Classic Veldafen controllers (below Lxzdc) are skipped and add no response;
+            // AddToResponses can be called from several tasks at once.
             await Task.WhenAll(controllersToSendCommandTo.Select(async controller =>
             {
-                if (controller.VeldafenControllerType >= VeldafenControllerType.Juno)
+                if (controller.VeldafenControllerType >= ControllerType.Lxzdc)
                 {
                     var response = await _cloudControllerCommunication.PostCommandAsync(controller, GetApiCommand(), content);
                     AddToResponses(controller, response);

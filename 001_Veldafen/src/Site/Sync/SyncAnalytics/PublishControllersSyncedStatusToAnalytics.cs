@@ -50,9 +50,9 @@ namespace Veldafen.Site.Sync.SyncAnalytics
         {
             try
             {
-                // Only controllers whose type is above None are counted; with fewer than two there
-                // is nothing to compare and no event is sent.
-                var numberOfVeldafenControllers = _controllerCommAndData.ControllersFound.Count(controller => controller.VeldafenControllerType > VeldafenControllerType.None);
+                // Only controllers above the classic Veldafen type are counted; with fewer than two
+                // there is nothing to compare and no event is sent.
+                var numberOfVeldafenControllers = _controllerCommAndData.ControllersFound.Count(controller => controller.VeldafenControllerType > ControllerType.Veldafen);
                 var twoOrMoreVeldafenControllersAreFound = numberOfVeldafenControllers > 1;
 
                 if (!twoOrMoreVeldafenControllersAreFound) return;

@@ -11,7 +11,7 @@ using Veldafen.Services.Aws.Lambdas.GetFeatureFlags;
 using Veldafen.Services.Constants;
 using Veldafen.Services.Data.AuthenticationData;
 using Veldafen.Services.Errors;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.DeleteController;
 using Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.SetController;
 using Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.SetupControllerDetailPage;
@@ -90,7 +90,7 @@ namespace Veldafen.ViewModels.Controller.ControllerDetailPage
                 : Controller.ConnectionType;
 
         public bool ShouldShowFirmwareAndConnectionDetails
-            => Controller?.VeldafenControllerType >= VeldafenControllerType.SmartController;
+            => Controller?.VeldafenControllerType >= ControllerType.Lxtwo;
 
         public bool IsCustomControllerNameVisible
         {

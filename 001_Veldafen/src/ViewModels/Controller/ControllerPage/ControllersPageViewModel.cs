@@ -1,4 +1,3 @@
-using Veldafen.Models.Api;
 using Veldafen.Models.Controller;
 using Veldafen.Services;
 using Veldafen.Services.Data.AuthenticationData;

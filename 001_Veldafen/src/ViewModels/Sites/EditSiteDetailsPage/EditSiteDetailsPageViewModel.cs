@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Prism.Commands;
-using Prism.Common;
 using Prism.Events;
 using Prism.Navigation;
 using Prism.Services;

@@ -1,14 +1,10 @@
 using Prism.Navigation;
 using Prism.Events;
 using Prism.Commands;
-using Veldafen.ViewModels.Main;
-using Veldafen.ViewModels.Settings;
 using System.Collections.ObjectModel;
 using Veldafen.Services;
 using Veldafen.Models.Sites;
 using System;
-using Veldafen.Services.AWS.VeldafenLambda;
-using Prism.Common;
 using System.Linq;
 using Veldafen.ViewModels.Sites.SitesPage.Actions.Factory;
 using Veldafen.Site.Images;

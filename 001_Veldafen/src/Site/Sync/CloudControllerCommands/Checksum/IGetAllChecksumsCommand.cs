@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Veldafen.Models.Controller;
-using Veldafen.ViewModels.Controller.ControllerPage.Sync;
 using Veldafen.Site.Sync.Checksums;
 
 namespace Veldafen.Site.Sync.CloudControllerCommands.Checksum

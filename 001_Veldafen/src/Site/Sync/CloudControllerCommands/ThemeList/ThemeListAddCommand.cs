@@ -2,7 +2,6 @@ using Veldafen.Models;
 using Veldafen.Models.Controller;
 using Veldafen.Services.Data.Controller;
 using Veldafen.Site.Sync.Theme;
-using Veldafen.Tools;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

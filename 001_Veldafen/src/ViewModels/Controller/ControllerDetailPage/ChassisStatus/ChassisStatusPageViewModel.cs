@@ -3,7 +3,7 @@ using System.Linq;
 using Veldafen.Models;
 using Veldafen.Services;
 using Veldafen.Services.Errors;
-using Veldafen.Services.Utilities;
+using static Veldafen.Services.Utilities;
 using Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.SetupControllerDetailPage;
 using Prism.Commands;
 using Prism.Events;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Veldafen.Services;
 using Veldafen.Services.Data;
 using Veldafen.Site.Sync;
+using SyncAnalytics = Veldafen.Site.Sync.SyncAnalytics;
 using Prism.Events;
 
 namespace Veldafen.ViewModels.Controller.ControllerPage.Discovery

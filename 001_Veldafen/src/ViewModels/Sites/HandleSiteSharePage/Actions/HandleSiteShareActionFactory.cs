@@ -1,6 +1,4 @@
-using Essential.Interfaces.Thrower;
 using System.Collections.Generic;
-using Thrower = Essential.Thrower;
 
 namespace Veldafen.ViewModels.Sites.HandleSiteSharePage.Actions {
 	/// <summary>

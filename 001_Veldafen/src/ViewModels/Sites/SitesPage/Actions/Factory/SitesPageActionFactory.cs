@@ -1,5 +1,3 @@
-using Essential.Interfaces.Thrower;
-using Thrower = Essential.Thrower;
 using System.Collections.Generic;
 
 namespace Veldafen.ViewModels.Sites.SitesPage.Actions.Factory {

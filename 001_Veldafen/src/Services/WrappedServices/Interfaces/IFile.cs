@@ -1,0 +1,7 @@
+namespace Veldafen.Services.WrappedServices.Interfaces
+{
+    // Registered in App; nothing resolves or calls it yet.
+    public interface IFile
+    {
+    }
+}

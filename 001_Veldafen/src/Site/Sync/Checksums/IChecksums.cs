@@ -1,0 +1,9 @@
+namespace Veldafen.Site.Sync.Checksums
+{
+    /// <summary>
+    /// Marks the checksum replies of the controllers.
+    /// </summary>
+    public interface IChecksums
+    {
+    }
+}
