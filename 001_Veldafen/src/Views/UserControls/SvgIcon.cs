@@ -4,27 +4,22 @@ namespace Veldafen.Views.UserControls
 {
     /// <summary>
     /// A frame showing one of the app's embedded SVG pictures, named by ResourceId (for example
-    /// "Veldafen.Views.Resources.svg_groups.svg"). It shows the picture's name, the part of the
-    /// id between the folder and ".svg".
+    /// "Veldafen.Views.Resources.svg_groups.svg"); the frame holds an Image of that resource.
     /// </summary>
     public class SvgIcon : Frame
     {
         public static readonly BindableProperty ResourceIdProperty =
             BindableProperty.Create(nameof(ResourceId), typeof(string), typeof(SvgIcon), null,
-                propertyChanged: (bindable, oldValue, newValue) => ((SvgIcon)bindable)._nameLabel.Text = PictureName((string)newValue));
+                propertyChanged: (bindable, oldValue, newValue) => ((SvgIcon)bindable).ShowPicture((string)newValue));
 
-        private readonly Label _nameLabel = new Label
-        {
-            HorizontalOptions = LayoutOptions.Center,
-            VerticalOptions = LayoutOptions.Center
-        };
+        private readonly Image _picture = new Image { Aspect = Aspect.AspectFit };
 
         public SvgIcon()
         {
             Padding = 0;
             HasShadow = false;
             BackgroundColor = Color.Transparent;
-            Content = _nameLabel;
+            Content = _picture;
         }
 
         public string ResourceId
@@ -33,15 +28,11 @@ namespace Veldafen.Views.UserControls
             set => SetValue(ResourceIdProperty, value);
         }
 
-        private static string PictureName(string resourceId)
+        private void ShowPicture(string resourceId)
         {
-            if (string.IsNullOrEmpty(resourceId))
-            {
-                return string.Empty;
-            }
-
-            var name = resourceId.EndsWith(".svg") ? resourceId.Substring(0, resourceId.Length - 4) : resourceId;
-            return name.Substring(name.LastIndexOf('.') + 1);
+            _picture.Source = string.IsNullOrEmpty(resourceId)
+                ? null
+                : ImageSource.FromResource(resourceId, typeof(SvgIcon).Assembly);
         }
     }
 }

@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Prism.Ioc;
+using Prism.Unity;
+using Stubs;
+using Stubs.Controller;
+using Stubs.Phone;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Veldafen.Tests
+{
+    /// <summary>
+    /// Starts the app as the phone does (the MainLauncher activity of Veldafen.Droid on the
+    /// stand-in platform), with stand-in controllers on loopback and a fresh data folder.
+    /// </summary>
+    public sealed class AppHarness : IDisposable
+    {
+        private AppHarness(string dataDirectory, List<ControllerStandIn> controllers)
+        {
+            DataDirectory = dataDirectory;
+            Controllers = controllers;
+        }
+
+        public string DataDirectory { get; }
+
+        public List<ControllerStandIn> Controllers { get; }
+
+        public Screen Screen { get; private set; }
+
+        /// <summary>A stand-in controller's settings on 127.0.0.<paramref name="host"/>.</summary>
+        public static ControllerSettings Controller(int host, string name, string serial = null, string type = "lxtwo")
+        {
+            return new ControllerSettings
+            {
+                Address = IPAddress.Parse("127.0.0." + host),
+                Name = name,
+                Serial = serial ?? "10000" + host,
+                Type = type,
+                UpdateDelayMilliseconds = 200,
+                Log = TextWriter.Null
+            };
+        }
+
+        /// <summary>
+        /// Starts the controllers, writes <paramref name="settings"/> into the phone's settings
+        /// file (as a former run of the app would have), then launches the app.
+        /// </summary>
+        public static AppHarness Start(IDictionary<string, object> settings = null, params ControllerSettings[] controllers)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "veldafen-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            PhoneHost.DataDirectory = data;
+            PhoneHost.MicrophoneGranted = true;
+            PhoneHost.HasMailAccount = true;
+            PhoneHost.LamPluggedIn = false;
+            PhoneHost.MicFile = null;
+            PhoneHost.PhotoFile = null;
+            if (settings != null)
+            {
+                File.WriteAllText(Path.Combine(data, "settings.json"), Newtonsoft.Json.JsonConvert.SerializeObject(settings));
+            }
+
+            var standIns = controllers.Select(c => new ControllerStandIn(c)).ToList();
+            standIns.ForEach(c => c.Start());
+            var harness = new AppHarness(data, standIns);
+            harness.Launch();
+            return harness;
+        }
+
+        /// <summary>Starts (or restarts) the app on the same data folder.</summary>
+        public void Launch()
+        {
+            Screen = new Screen();
+            Launcher.Launch(typeof(Veldafen.Droid.MainActivity).Assembly);
+            Screen.WaitIdle();
+        }
+
+        /// <summary>Resolves from the app's own container.</summary>
+        public T Resolve<T>()
+        {
+            return MainThread.Invoke(() => ((PrismApplication)Application.Current).Container.Resolve<T>());
+        }
+
+        /// <summary>Runs phone commands, one a line, each after the app has settled.</summary>
+        public string Run(string commands)
+        {
+            foreach (string line in commands.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0))
+            {
+                Screen.Execute(line);
+                Screen.WaitIdle();
+            }
+
+            return Screen.Render();
+        }
+
+        public void Dispose()
+        {
+            Controllers.ForEach(c => c.Dispose());
+        }
+    }
+}
