@@ -308,6 +308,13 @@ namespace Xamarin.Forms.Platform.Android
                 itemsView.RemoveLogicalChild(view);
             }
 
+            // A header view is shown above the items, in the items view's binding context.
+            if (itemsView is StructuredItemsView structured && structured.Header is View header)
+            {
+                itemsView.RemoveLogicalChild(header);
+                itemsView.AddLogicalChild(header);
+            }
+
             foreach ((object _, View view) in views)
             {
                 itemsView.RemoveLogicalChild(view);

@@ -142,6 +142,9 @@ namespace Stubs.Controller
             {
                 case "ControllerName":
                     return Ok("Controller", Name, "ConnType", Settings.ConnectionType, "RSSI", Settings.Rssi);
+                case "NewAuthCode":
+                    // Asked by the cloud (relayed) when a user adds this controller to a site.
+                    return Ok("AuthCode", NewAuthCode());
                 case "GetTimeDate":
                     var now = DateTime.Now;
                     // Sunrise and sunset follow the season roughly (about 5:30-7:30 and 16:45-19:15).

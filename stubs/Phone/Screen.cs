@@ -133,7 +133,7 @@ namespace Stubs.Phone
         {
             MainThread.Invoke(() =>
             {
-                Node node = Find(Collect().Where(n => n.Kind == "switch"), text, 1, n => new[] { n.Text, n.Label })
+                Node node = Find(Collect().Where(n => n.Kind == "switch"), text, 1, Names)
                     ?? throw new InvalidOperationException("no switch next to '" + text + "'");
                 switch (node.Element)
                 {
@@ -202,7 +202,7 @@ namespace Stubs.Phone
         {
             MainThread.Invoke(() =>
             {
-                Node node = Find(Collect().Where(n => n.Kind == "slider"), text, 1, n => new[] { n.Text, n.Label })
+                Node node = Find(Collect().Where(n => n.Kind == "slider"), text, 1, Names)
                     ?? throw new InvalidOperationException("no slider next to '" + text + "'");
                 if (node.Element is Slider slider && Platform.GetRenderer(slider) != null && Platform.GetControl(slider) is SeekBar bar)
                 {
@@ -419,7 +419,9 @@ namespace Stubs.Phone
 
                         return;
                     case Button button:
-                        Add(element, "button", button.Text, "[button: " + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)"), () => Click(button));
+                        // A button showing only an image is named as an ImageButton is.
+                        string buttonText = string.IsNullOrEmpty(button.Text) ? button.AutomationId ?? IconName(button.ImageSource) : button.Text;
+                        Add(element, "button", buttonText, "[button: " + buttonText + "]" + (button.IsEnabled ? "" : " (disabled)"), () => Click(button));
                         return;
                     case ImageButton imageButton:
                         string icon = imageButton.AutomationId ?? IconName(imageButton.Source);
@@ -560,6 +562,12 @@ namespace Stubs.Phone
             {
                 foreach (View view in ((IElementController)items).LogicalChildren.OfType<View>())
                 {
+                    if (items is StructuredItemsView structured && view == structured.Header)
+                    {
+                        Walk(view, false);
+                        continue;
+                    }
+
                     Action tap = null;
                     object item = view.BindingContext;
                     if (items is SelectableItemsView selectable && selectable.SelectionMode == SelectionMode.Single)
@@ -595,10 +603,15 @@ namespace Stubs.Phone
             void Row(Element row, string text, Action tap)
             {
                 Add(row, "row", text, "- " + text, tap);
+                // The row's own elements are found by the row's text (e.g. "slide Patio 50").
+                string before = lastText;
+                lastText = text;
                 foreach (Element child in row is ViewCell cell && cell.View != null ? new Element[] { cell.View } : ((IElementController)row).LogicalChildren.ToArray())
                 {
                     Walk(child, true);
                 }
+
+                lastText = before;
             }
 
             static string CellText(Cell cell)

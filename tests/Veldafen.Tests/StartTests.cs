@@ -23,7 +23,7 @@ namespace Veldafen.Tests
         [Fact]
         public void StartsOnTheClassicMainPageWithItsViewModel()
         {
-            using var app = AppHarness.Start(new Dictionary<string, object> { ["LastSeenWhatsNewVersion"] = 104 });
+            using var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104 });
 
             Page page = ShownPage();
             Assert.IsType<MainPage>(page);
@@ -33,7 +33,7 @@ namespace Veldafen.Tests
         [Fact]
         public void StartsOnTheNewDashboardWhenThatSettingIsOn()
         {
-            using var app = AppHarness.Start(new Dictionary<string, object> { ["LastSeenWhatsNewVersion"] = 104, ["NewDashboard"] = true });
+            using var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104, ["NewDashboard"] = true });
 
             Page page = ShownPage();
             Assert.IsType<Views.Pages.NewVeldafenTabbedPage>(page);

@@ -66,9 +66,9 @@ namespace Veldafen.Services.EventHandlers {
         private async Task TurnOnLights() {
             try {
                 var currentSiteGuid = _currentSiteRepo.GetCurrentSite().Guid;
-                var defaultOption = string.Empty;
+                var defaultOption = AppResources.SettingsPage_NoPowerButtonOptionSelected_text;
                 // The saved option is kept per site, so each site has its own power button choice.
-                // An empty string means nothing was chosen.
+                // The "none selected" text, stored or defaulted as AppSettings does, means nothing was chosen.
                 var selectedPowerButtonOption = _settingsService.GetValueOrDefault(Settings.GetPowerButtonOptionKeyWith(currentSiteGuid), defaultOption, null);
 
                 if (selectedPowerButtonOption == defaultOption) {
