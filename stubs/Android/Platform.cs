@@ -67,7 +67,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             application.PropertyChanged += (s, e) => ScheduleRefresh();
-            application.ModalPushed += (s, e) => ScheduleRefresh();
+            // As Android's platform does, a pushed modal page appears before its push completes
+            // (so before Prism's OnNavigatedTo).
+            application.ModalPushed += (s, e) => Refresh();
             application.ModalPopped += (s, e) => ScheduleRefresh();
             application.DescendantAdded += (s, e) => ScheduleRefresh();
             application.DescendantRemoved += (s, e) => ScheduleRefresh();
@@ -230,6 +232,12 @@ namespace Xamarin.Forms.Platform.Android
             if (element is ItemsView itemsView)
             {
                 Realize(itemsView);
+            }
+
+            // A ListView makes its cells when its items change, after the page is shown: those get theirs then.
+            if (element is ListView cellsView && watched.Add(cellsView))
+            {
+                ((INotifyCollectionChanged)((ITemplatedItemsView<Cell>)cellsView).TemplatedItems).CollectionChanged += (s, e) => ScheduleRefresh();
             }
 
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;

@@ -32,11 +32,14 @@ namespace Stubs.Cloud
             Settings = settings;
             Cognito = new Cognito(State, Print);
             Lambdas = new Lambdas(State, Cognito, serial => Controllers.TryGetValue(serial, out var answer) ? answer : null, Print);
+            S3 = new S3Bucket(Print);
             Routes = new Dictionary<string, Func<HttpContext, Task>>(StringComparer.OrdinalIgnoreCase)
             {
                 ["sso.lightingvendor.example"] = new Sso(State, Print).HandleAsync,
                 ["cognito-identity"] = Cognito.HandleAsync,
-                ["lambda"] = Lambdas.HandleAsync
+                ["lambda"] = Lambdas.HandleAsync,
+                [S3Bucket.BucketName + ".s3.amazonaws.com"] = S3.HandleAsync,
+                ["s3"] = S3.HandleAsync
             };
             foreach (var controller in settings.ControllerUrls)
             {
@@ -52,6 +55,7 @@ namespace Stubs.Cloud
         public CloudState State { get; } = new CloudState();
         public Cognito Cognito { get; }
         public Lambdas Lambdas { get; }
+        public S3Bucket S3 { get; }
 
         /// <summary>Host name, or AWS signing service name → the service that answers.</summary>
         public Dictionary<string, Func<HttpContext, Task>> Routes { get; }

@@ -16,9 +16,6 @@ namespace Stubs.Cloud
     /// <summary>Gives accounts identities and credentials, and tells which account signed a request.</summary>
     public class Cognito
     {
-        /// <summary>How long issued credentials work.</summary>
-        public static readonly TimeSpan CredentialsLifetime = TimeSpan.FromHours(1);
-
         private readonly CloudState _state;
         private readonly Action<string> _print;
 
@@ -27,6 +24,9 @@ namespace Stubs.Cloud
             _state = state;
             _print = print;
         }
+
+        /// <summary>How long issued credentials work.</summary>
+        public TimeSpan CredentialsLifetime { get; set; } = TimeSpan.FromHours(1);
 
         /// <summary>Gives the account an identity (once) and new credentials; call under the state lock.</summary>
         public void Provision(Account account)
@@ -92,7 +92,7 @@ namespace Stubs.Cloud
             await Http.ReplyAsync(context, 200, reply, "application/x-amz-json-1.1");
         }
 
-        private static void Issue(Account account)
+        private void Issue(Account account)
         {
             account.AccessKeyId = "ASIA" + Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
             account.SecretKey = Convert.ToBase64String(RandomNumberGenerator.GetBytes(30));

@@ -97,12 +97,12 @@ namespace Stubs.Controller
 
         public void Dispose() => Stop();
 
-        /// <summary>Makes a new 6-digit code and shows it (prints it), as the cloud asks when a controller is added.</summary>
+        /// <summary>Makes a new 4-digit code (the app's verification field takes four digits) and shows it (prints it), as the cloud asks when a controller is added.</summary>
         public string NewAuthCode()
         {
             lock (_lock)
             {
-                LastAuthCode = Random.Shared.Next(0, 1000000).ToString("D6");
+                LastAuthCode = Random.Shared.Next(0, 10000).ToString("D4");
                 Print("auth code shown: " + LastAuthCode);
                 return LastAuthCode;
             }
@@ -255,7 +255,10 @@ namespace Stubs.Controller
                     }
                     return Changed(theme.ToString());
                 case "ThemeGet":
-                    if ((theme = ThemeByIndex(Int(q, "ThemeIndex"))) == null) return Fail("unknown theme");
+                    // A theme slot with no theme in it holds no groups.
+                    index = Int(q, "ThemeIndex");
+                    if (index < 0 || index >= ThemeSlots) return Fail("no theme slot " + index);
+                    theme = ThemeByIndex(index) ?? new ThemeState { Index = index };
                     return Ok("GroupList", new JArray(theme.Groups.Select(tg => GroupJson(GroupByNumber(tg.GroupNumber), tg.Intensity, tg.Color))));
                 case "ThemeSet":
                     if ((theme = ThemeByIndex(Int(q, "ThemeIndex"))) == null) return Fail("unknown theme");

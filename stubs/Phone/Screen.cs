@@ -27,8 +27,23 @@ namespace Stubs.Phone
         /// <summary>Subscribe before the app starts, so no alert is missed.</summary>
         public Screen()
         {
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => dialogs.Add(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => dialogs.Add(args));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Show(page, args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Show(page, args));
+        }
+
+        /// <summary>As Android's popup manager, shows only the dialogs of pages in the running app (not of an app started before).</summary>
+        void Show(Page page, object dialog)
+        {
+            Element root = page;
+            while (root.Parent != null)
+            {
+                root = root.Parent;
+            }
+
+            if (root == Application.Current)
+            {
+                dialogs.Add(dialog);
+            }
         }
 
         /// <summary>True once back has closed the app.</summary>

@@ -98,6 +98,9 @@ namespace Prism.Navigation
 
         static IReadOnlyList<Page> ModalStack => App?.MainPage?.Navigation.ModalStack ?? new List<Page>();
 
+        /// <summary>True while this service pops a page itself (not the device's back key).</summary>
+        static bool _servicePops;
+
         public Task<INavigationResult> NavigateAsync(string name)
         {
             return NavigateAsync(name, null);
@@ -170,6 +173,7 @@ namespace Prism.Navigation
             // The pages after a NavigationPage form its stack.
             if (pages[0].Page is NavigationPage first)
             {
+                WatchBackKey(first);
                 foreach ((Page page, INavigationParameters _) in pages.Skip(1))
                 {
                     await first.PushAsync(page, false);
@@ -227,6 +231,7 @@ namespace Prism.Navigation
             }
 
             Page previous = navigationPage.CurrentPage;
+            WatchBackKey(navigationPage);
             await navigationPage.PushAsync(page, animated);
             return previous;
         }
@@ -238,7 +243,15 @@ namespace Prism.Navigation
             Page returnedTo;
             if (useModalNavigation != true && navigationPage != null && navigationPage.Navigation.NavigationStack.Count > 1)
             {
-                popped = await navigationPage.PopAsync(animated);
+                _servicePops = true;
+                try
+                {
+                    popped = await navigationPage.PopAsync(animated);
+                }
+                finally
+                {
+                    _servicePops = false;
+                }
                 returnedTo = navigationPage.CurrentPage;
             }
             else if (ModalStack.Count > 0)
@@ -269,6 +282,30 @@ namespace Prism.Navigation
             }
 
             Invoke<INavigatedAware>(navigationPage.RootPage, p => p.OnNavigatedTo(parameters));
+        }
+
+        /// <summary>
+        /// A page the device's back key pops gets the lifecycle calls of a GoBack, as Prism's
+        /// NavigationPageSystemGoBackBehavior gives them: OnNavigatedFrom, OnNavigatedTo of the page
+        /// returned to, then Destroy.
+        /// </summary>
+        static void WatchBackKey(NavigationPage navigationPage)
+        {
+            navigationPage.Popped -= OnBackKeyPopped;
+            navigationPage.Popped += OnBackKeyPopped;
+        }
+
+        static void OnBackKeyPopped(object sender, NavigationEventArgs e)
+        {
+            if (_servicePops)
+            {
+                return;
+            }
+
+            var parameters = new NavigationParameters();
+            Invoke<INavigatedAware>(e.Page, p => p.OnNavigatedFrom(parameters));
+            Invoke<INavigatedAware>(((NavigationPage)sender).CurrentPage, p => p.OnNavigatedTo(parameters));
+            Destroy(e.Page);
         }
 
         /// <summary>Creates a registered page through the container and gives it (and its tabs) view models.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using Prism.Ioc;
 using Prism.Unity;
 using Stubs;
@@ -73,9 +74,13 @@ namespace Veldafen.Tests
             return harness;
         }
 
-        /// <summary>Starts (or restarts) the app on the same data folder.</summary>
+        /// <summary>
+        /// Starts (or restarts) the app on the same data folder, as a new process would: with
+        /// MainPageViewModel's static first-launch flag set, so the start loads the controllers.
+        /// </summary>
         public void Launch()
         {
+            typeof(Veldafen.ViewModels.MainPage.MainPageViewModel).GetField("IsInitialLaunch", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
             Screen = new Screen();
             Launcher.Launch(typeof(Veldafen.Droid.MainActivity).Assembly);
             Screen.WaitIdle();

@@ -136,6 +136,15 @@ namespace Veldafen.ViewModels
             eventAggregator.GetEvent<ChangeSelectedSiteTo>().Subscribe(OnChangeSelectedSiteTo);
         }
 
+        /// <summary>
+        /// A page left behind must not select its site again when another page publishes these.
+        /// </summary>
+        public override void Destroy()
+        {
+            EventAggregator.GetEvent<ChangeSitesListTo>().Unsubscribe(OnChangeSitesListTo);
+            EventAggregator.GetEvent<ChangeSelectedSiteTo>().Unsubscribe(OnChangeSelectedSiteTo);
+        }
+
         void OnChangeSitesListTo(ObservableCollection<SiteViewModel> sitesList)
         {
             // The whole collection is replaced rather than edited, and the auto-property raises

@@ -2119,7 +2119,7 @@ namespace Veldafen.Services.Data
                     continue;
                 }
 
-                await _veldafenRepository.DeleteControllerFromDatabaseAsync(controllerToDelete);
+                await _veldafenRepository.DeleteControllerFromDatabaseAsync(controller);
             }
 
             _controllerCommAndData.ControllersFound = newControllerList;

@@ -12,7 +12,7 @@ namespace Veldafen.Services.Database
     public interface IVeldafenRepository
     {
         /// <summary>
-        /// Returns the int result of the underlying SQLite write.
+        /// Returns the controller's local ID, or -1 for a null controller.
         /// </summary>
         Task<int> SaveVeldafenControllerToDatabase(VeldafenController veldafenController);
 

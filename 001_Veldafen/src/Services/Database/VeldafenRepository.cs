@@ -48,10 +48,10 @@ namespace Veldafen.Services.Database
                 if (existingControllerWithSameIpAddress != null)
                     controllerToSave.LocalControllerId = existingControllerWithSameIpAddress.LocalControllerId;
 
-                // An ID of 0 means the controller has never been stored, so it is inserted;
-                // otherwise the row is updated.
+                // An ID of 0 means the controller has never been stored, so it is inserted (the
+                // insert sets the new ID on it); otherwise the row is updated.
                 if (controllerToSave.LocalControllerId == 0)
-                    controllerToSave.LocalControllerId = await _sqliteAsyncConnection.InsertAsync(controllerToSave);
+                    await _sqliteAsyncConnection.InsertAsync(controllerToSave);
                 else
                     await _sqliteAsyncConnection.UpdateAsync(controllerToSave);
 

@@ -759,7 +759,7 @@ namespace Veldafen.Services.FirmwareUpdate
                 }
 
                 // Chassis Updates
-                if (awsFirmware.ChassisInt > controllerFirmware.ChassisInt && controllerFirmware.ChassisInt > 0 && controllerFirmware.FpAppInt >= 9998)
+                if (awsFirmware.ChassisInt > controllerFirmware.ChassisInt && controllerFirmware.ChassisInt > 0)
                 {
                     S3Object chassisFileFromAws = awsS3Objects.FirstOrDefault(aws => aws.Key.StartsWith("l2ch", StringComparison.OrdinalIgnoreCase));
                     controllerFilesToUpdate[controller].Add(chassisFileFromAws);

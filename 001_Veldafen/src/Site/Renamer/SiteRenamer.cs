@@ -34,9 +34,9 @@ namespace Veldafen.Site.Renamer
         // rename current site
         public async Task Execute(string newSiteName)
         {
-            // The current site object is renamed in place before the cloud call, so if the call
-            // throws the local name has already changed but is not saved.
-            _site = _currentSiteRepo.GetCurrentSite();
+            // A copy of the current site is renamed, so if the call throws the local name stays as
+            // it was.
+            _site = _currentSiteRepo.GetCurrentSite().Clone();
             _site.Name = newSiteName;
             await Execute();
             // Saved only after the cloud call returns, keeping the stored current site in step

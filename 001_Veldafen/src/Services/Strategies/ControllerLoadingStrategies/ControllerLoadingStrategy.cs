@@ -79,8 +79,9 @@ namespace Veldafen.Services.Strategies.ControllerLoadingStrategies
 
         /// <summary>
         /// The duplicate-check event is published before the serial-number test, so it fires even
-        /// for a controller that is then skipped. Controllers are matched by SerialNumber, so only
-        /// the first one with a given serial is added.
+        /// for a controller that is then skipped. Controllers are matched by SerialNumber and IP
+        /// address (network controllers have no serial, cloud ones share one IP), so only the
+        /// first one with both is added.
         /// </summary>
         public virtual void HandleResponsiveControllersFromDb(IEnumerable<VeldafenController> responsiveControllers)
         {
@@ -94,7 +95,7 @@ namespace Veldafen.Services.Strategies.ControllerLoadingStrategies
                 };
                 EventAggregator.GetEvent<CheckForDuplicateControllerEvent>().Publish(data);
 
-                if (ControllerCommAndData.ControllersFound.Any(c => c.SerialNumber == controller.SerialNumber))
+                if (ControllerCommAndData.ControllersFound.Any(c => c.SerialNumber == controller.SerialNumber && c.IsEqualTo(controller)))
                 {
                     continue;
                 }

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using SkiaSharp.Views.Forms;
+using Stubs;
+using Stubs.Controller;
+using Veldafen.Services.Data;
+using Veldafen.ViewModels;
+using Veldafen.Views.Effects;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+namespace Veldafen.Tests
+{
+    /// <summary>Job 8: colours, on the classic pages (Colors tab) and the new ones (a group's colour).</summary>
+    public class ColorJobsTests
+    {
+        /// <summary>Starts the app with one controller on 127.0.0.<paramref name="host"/> and waits until discovery has found it.</summary>
+        internal static AppHarness Start(int host, bool newDashboard = false)
+        {
+            var app = AppHarness.Start(
+                new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104, ["NewDashboard"] = newDashboard },
+                AppHarness.Controller(host, "lxtwo-cj" + host));
+            var session = app.Resolve<ISessionData>();
+            Eventually(() => MainThread.Invoke(() => session.ControllersFound.Any(c => c.Name == "lxtwo-cj" + host)), 30);
+            app.Screen.WaitIdle();
+            return app;
+        }
+
+        /// <summary>Waits (up to <paramref name="seconds"/>) until the condition holds, as a user waits for the lights.</summary>
+        internal static void Eventually(Func<bool> condition, int seconds = 10)
+        {
+            for (int i = 0; i < seconds * 5 && !condition(); i++)
+            {
+                Thread.Sleep(200);
+            }
+
+            Assert.True(condition());
+        }
+
+        internal static T Shown<T>() where T : class => MainThread.Invoke(() => Platform.ShownPages.Last().BindingContext as T);
+
+        private static ColorState Color(AppHarness app, int id) => app.Controllers[0].Colors.Single(c => c.Id == id);
+
+        private static bool Is(ColorState color, int hue, int sat) => color.Hue == hue && color.Sat == sat;
+
+        [Fact]
+        public void ColorListShowsTheControllersColoursThenFreeSlotsAndWheelColours()
+        {
+            using var app = Start(40);
+            string shown = app.Run("tap Colors");
+
+            Assert.Contains("- C1 C2 C3", shown);
+            var list = Shown<ColorsPageViewModel>().ColorList;
+            Assert.Equal(260, list.Count);
+            Assert.Equal((200, 90), (list[1].HueInt, list[1].SaturationInt));
+            Assert.Equal((180, 0, false), (list[3].HueInt, list[3].SaturationInt, list[3].IsColorWheel));
+            Assert.True(list[250].IsColorWheel);
+        }
+
+        [Fact]
+        public void ButtonsStepHueAndSaturationAndSaveSendsThem()
+        {
+            using var app = Start(41);
+            app.Run("tap Colors\ntap 1st EditColorButton\ntap IncreaseHueButton\ntap IncreaseHueButton\ntap DecreaseSatButton\ntap Save");
+
+            Eventually(() => Is(Color(app, 1), 32, 39));
+        }
+
+        [Fact]
+        public void NewPageStepperAndFieldEditAGroupsColour()
+        {
+            using var app = Start(42, newDashboard: true);
+            string shown = app.Run("tap Groups\ntap C1\ntap 1st icon\nslide Hue 45\ntype SatEntry 55");
+            Assert.Contains("[stepper 45]", shown);
+
+            app.Run("tap Save");
+            Eventually(() => Is(Color(app, 1), 45, 55));
+        }
+
+        [Fact]
+        public void CanvasTouchPicksTheColourUnderTheFinger()
+        {
+            using var app = Start(43);
+            app.Run("tap Colors\ntap 1st EditColorButton");
+            MainThread.Invoke(() =>
+            {
+                // As the phone lays out and draws the spectrum (360 x 303: one pixel a hue, three a
+                // saturation step), then as a platform TouchEffect reports a tap: 002 has none.
+                Page page = Platform.ShownPages.Last();
+                page.FindByName<SKCanvasView>("ColorSpectrumCanvas").Layout(new Rectangle(0, 0, 360, 303));
+                var effect = page.FindByName<SKCanvasView>("ColorSpectrumCanvas").Parent.Effects.OfType<TouchEffect>().Single();
+                effect.OnTouchAction((Element)effect.Element, new TouchActionEventArgs(1, TouchActionType.Pressed, new Point(250.5, 31.5), true));
+                effect.OnTouchAction((Element)effect.Element, new TouchActionEventArgs(1, TouchActionType.Released, new Point(250.5, 31.5), false));
+            });
+            Eventually(() => Shown<ColorDetailsPageViewModel>().SelectedColor.HueInt == 250);
+            app.Run("tap Save");
+
+            Eventually(() => Is(Color(app, 1), 250, 90));
+        }
+
+        [Fact]
+        public void TestGroupIsLitWithTheColourAndCleared()
+        {
+            using var app = Start(44);
+            app.Run("tap Colors\ntap 2nd EditColorButton\ntype HueEntry 10\ntap Turn On Test Group");
+            Eventually(() => app.Controllers[0].TestGroup == (1, 2) && Is(Color(app, 2), 10, 90));
+
+            app.Run("tap Turn Off Test Group");
+            Eventually(() => app.Controllers[0].TestGroup == null);
+        }
+
+        [Fact]
+        public void DeletedColourBecomesAFreeSlotOnTheController()
+        {
+            using var app = Start(45, newDashboard: true);
+            Assert.Contains("Are you sure you want to delete this color?", app.Run("tap Groups\ntap C2\ntap 2nd icon\ntap Delete"));
+            app.Run("tap Delete");
+
+            Eventually(() => Is(Color(app, 2), 180, 0));
+        }
+
+        [Theory]
+        [InlineData("HueEntry 400")]
+        [InlineData("SatEntry 5x")]
+        public void ColourOutOfRangeOrNotANumberIsRefusedWithAMessage(string field)
+        {
+            using var app = Start(46);
+            string shown = app.Run("tap Colors\ntap 1st EditColorButton\ntype " + field + "\ntap Save");
+
+            Assert.Contains("Unable to Save Color", shown);
+            Assert.True(Is(Color(app, 1), 30, 40));
+            Assert.Contains("Edit Color", app.Run("tap OK"));
+        }
+
+        [Fact]
+        public void ColourWheelSlotCannotBeEdited()
+        {
+            using var app = Start(47);
+            string shown = app.Run("tap Colors\ntap 251st EditColorButton");
+
+            Assert.Contains("Cannot Edit Color Wheel", shown);
+            Assert.DoesNotContain(app.Controllers[0].Commands, c => c.Name == "ColorListSet");
+        }
+
+        [Fact]
+        public void BackFromANewColourPageAfterATestPutsTheOriginalColourBack()
+        {
+            using var app = Start(48, newDashboard: true);
+            app.Run("tap Groups\ntap C1\ntap 1st icon\nslide Hue 90\ntap Start Test");
+            Eventually(() => Is(Color(app, 1), 90, 40));
+
+            app.Run("tap Back");
+            Eventually(() => Is(Color(app, 1), 30, 40));
+        }
+    }
+}
