@@ -67,9 +67,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             application.PropertyChanged += (s, e) => ScheduleRefresh();
-            // As Android's platform does, a pushed modal page appears before its push completes
-            // (so before Prism's OnNavigatedTo).
-            application.ModalPushed += (s, e) => Refresh();
+            application.ModalPushed += (s, e) => ScheduleRefresh();
             application.ModalPopped += (s, e) => ScheduleRefresh();
             application.DescendantAdded += (s, e) => ScheduleRefresh();
             application.DescendantRemoved += (s, e) => ScheduleRefresh();
@@ -289,7 +287,8 @@ namespace Xamarin.Forms.Platform.Android
             List<object> items = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             realized.TryGetValue(itemsView, out List<(object Item, View View)> old);
             old = old ?? new List<(object, View)>();
-            if (old.Select(o => o.Item).SequenceEqual(items) && old.All(o => o.View.Parent == itemsView))
+            bool headerShown = !(itemsView is StructuredItemsView shownHeader && shownHeader.Header is View headerView) || headerView.Parent == itemsView;
+            if (headerShown && old.Select(o => o.Item).SequenceEqual(items) && old.All(o => o.View.Parent == itemsView))
             {
                 return;
             }

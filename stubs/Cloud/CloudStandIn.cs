@@ -33,13 +33,16 @@ namespace Stubs.Cloud
             Cognito = new Cognito(State, Print);
             Lambdas = new Lambdas(State, Cognito, serial => Controllers.TryGetValue(serial, out var answer) ? answer : null, Print);
             S3 = new S3Bucket(Print);
+            Broker = new IotBroker(State, Print);
+            Lambdas.ControllerReplied += Broker.Publish;
             Routes = new Dictionary<string, Func<HttpContext, Task>>(StringComparer.OrdinalIgnoreCase)
             {
                 ["sso.lightingvendor.example"] = new Sso(State, Print).HandleAsync,
                 ["cognito-identity"] = Cognito.HandleAsync,
                 ["lambda"] = Lambdas.HandleAsync,
                 [S3Bucket.BucketName + ".s3.amazonaws.com"] = S3.HandleAsync,
-                ["s3"] = S3.HandleAsync
+                ["s3"] = S3.HandleAsync,
+                [IotBroker.HostName] = Broker.HandleAsync
             };
             foreach (var controller in settings.ControllerUrls)
             {
@@ -56,6 +59,7 @@ namespace Stubs.Cloud
         public Cognito Cognito { get; }
         public Lambdas Lambdas { get; }
         public S3Bucket S3 { get; }
+        public IotBroker Broker { get; }
 
         /// <summary>Host name, or AWS signing service name → the service that answers.</summary>
         public Dictionary<string, Func<HttpContext, Task>> Routes { get; }
@@ -70,7 +74,9 @@ namespace Stubs.Cloud
             builder.Logging.ClearProviders();
             builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(Settings.Address, Settings.Port, listen => listen.UseHttps(certificate)));
             _app = builder.Build();
+            _app.UseWebSockets();
             _app.Run(RouteAsync);
+            Broker.Start();
             _app.StartAsync().GetAwaiter().GetResult();
             Print($"listening on https://{Settings.Address}:{Settings.Port}/ for {string.Join(", ", Routes.Keys)}");
         }
@@ -80,6 +86,7 @@ namespace Stubs.Cloud
             _app?.StopAsync().GetAwaiter().GetResult();
             _app?.DisposeAsync().AsTask().GetAwaiter().GetResult();
             _app = null;
+            Broker.Stop();
         }
 
         public void Dispose() => Stop();

@@ -24,8 +24,16 @@ namespace Stubs.Controller
         public string Name { get; set; } = "lxtwo-backyard";
         public string Serial { get; set; } = "123456";
 
-        /// <summary>"lxtwo", "lxzdc" or "veldafen": sets the slots (40 themes of 250 groups, or 26 of 50).</summary>
-        public string Type { get; set; } = "lxtwo";
+        private string _type;
+
+        /// <summary>"lxtwo", "lxzdc" or "veldafen": sets the slots (40 themes of 250 groups, or 26 of 50).
+        /// Unset, it is the type the app reads from the name.</summary>
+        public string Type
+        {
+            get => _type ?? (Name.Contains("lxtwo") ? "lxtwo" : Name.Contains("lxzdc") ? "lxzdc" : "veldafen");
+            set => _type = value;
+        }
+
         public int Rssi { get; set; } = 80;
         public string ConnectionType { get; set; } = "WiFi";
 

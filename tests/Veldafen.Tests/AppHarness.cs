@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using Prism.Ioc;
+using Prism.Navigation;
 using Prism.Unity;
 using Stubs;
 using Stubs.Controller;
@@ -84,6 +85,23 @@ namespace Veldafen.Tests
             Screen = new Screen();
             Launcher.Launch(typeof(Veldafen.Droid.MainActivity).Assembly);
             Screen.WaitIdle();
+        }
+
+        /// <summary>
+        /// Starts a stand-in controller (mDNS off, so discovery doesn't find it) and adds it to the app
+        /// as a user does on AddControllerPage, opened over the shown page: its IP address and port
+        /// typed, Save tapped. The app names it, lists it and saves it in its database.
+        /// </summary>
+        public ControllerStandIn AddController(ControllerSettings settings)
+        {
+            settings.Mdns = false;
+            var controller = new ControllerStandIn(settings);
+            controller.Start();
+            Controllers.Add(controller);
+            MainThread.Invoke(() => ((PrismApplication)Application.Current).Container.Resolve<INavigationService>().NavigateAsync("AddControllerPage"));
+            Screen.WaitIdle();
+            Run($"type xxx.xxx.xxx.xxx {settings.Address}\ntype PortEntry {settings.Port}\ntap Save");
+            return controller;
         }
 
         /// <summary>Resolves from the app's own container.</summary>

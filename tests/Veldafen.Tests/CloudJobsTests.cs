@@ -53,14 +53,15 @@ namespace Veldafen.Tests
 
         /// <summary>
         /// Starts the app with the controllers reachable through the cloud and logs in from Settings;
-        /// with a current site (a site guid kept by an earlier run) it goes on to the dashboard.
+        /// with a current site (kept by an earlier run) it goes on to the dashboard.
         /// </summary>
-        private AppHarness LogIn(string currentSite = null, params Stubs.Controller.ControllerSettings[] controllers)
+        private AppHarness LogIn(CloudSite currentSite = null, params Stubs.Controller.ControllerSettings[] controllers)
         {
             var settings = new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104 };
             if (currentSite != null)
             {
-                settings["AwsCurrentSiteGuid"] = currentSite;
+                settings["AwsCurrentSiteGuid"] = currentSite.Guid;
+                settings["AwsCurrentSiteName"] = currentSite.Name;
             }
 
             var app = AppHarness.Start(settings, controllers);
@@ -81,7 +82,10 @@ namespace Veldafen.Tests
             Assert.True(condition());
         }
 
-        /// <summary>Runs the commands, each as soon as the screen offers what it names (as a user waits for a page).</summary>
+        /// <summary>
+        /// Runs the commands, each as soon as the screen offers what it names (as a user waits for
+        /// a page and dismisses alerts the command does not answer).
+        /// </summary>
         private static string Run(AppHarness app, string commands)
         {
             foreach (string line in commands.Split('\n'))
@@ -95,6 +99,12 @@ namespace Veldafen.Tests
                     }
                     catch (InvalidOperationException e) when (i < 50)
                     {
+                        // An alert the command does not answer (a controller that does not answer yet, say) is dismissed.
+                        if (app.Screen.Render().StartsWith("-- alert"))
+                        {
+                            app.Run("back");
+                        }
+
                         Thread.Sleep(200);
                         if (i == 49)
                         {
@@ -108,6 +118,13 @@ namespace Veldafen.Tests
             return app.Screen.Render();
         }
 
+        /// <summary>Runs the commands, then waits until the page has loaded (the screen stays the same for two seconds).</summary>
+        private static void Settled(AppHarness app, string commands)
+        {
+            string shown = Run(app, commands);
+            Eventually(() => shown == (shown = Run(app, "wait 2")));
+        }
+
         /// <summary>Runs the commands, then waits until the screen shows the text.</summary>
         private static string Until(AppHarness app, string text, string commands = "")
         {
@@ -116,10 +133,19 @@ namespace Veldafen.Tests
             return shown;
         }
 
-        /// <summary>Restarts the app (the new dashboard after a login) and opens the side menu's site list.</summary>
+        /// <summary>
+        /// Restarts the app (the new dashboard after a login; it opens the controller list when the
+        /// current site has none) and opens the side menu's site list.
+        /// </summary>
         private static string OpenSitesList(AppHarness app)
         {
             app.Launch();
+            Settled(app, "wait 1");
+            for (int i = 0; i < 3 && app.Screen.Render().Contains("== Controller List =="); i++)
+            {
+                Settled(app, "back");
+            }
+
             return Until(app, "Site List", "tap hamburger_icon\ntap Sites");
         }
 
@@ -156,7 +182,7 @@ namespace Veldafen.Tests
         {
             var lake = new CloudSite { Guid = "site-1", Name = "Lake House", Members = { Email } };
             _cloud.State.Sites.Add(lake);
-            using var app = LogIn(lake.Guid);
+            using var app = LogIn(lake);
             OpenSitesList(app);
 
             // A rename the cloud refuses (the site was taken off this user elsewhere) keeps the current site's name.
@@ -174,7 +200,7 @@ namespace Veldafen.Tests
         }
 
         [Fact]
-        public void InvitationIsAcceptedAndASiteSharedByEmail()
+        public void InvitationSharedToThisUserIsAccepted()
         {
             _cloud.State.Sites.Add(new CloudSite { Guid = "site-2", Name = "Barn", Members = { "carol@example.com" } });
             _cloud.State.Invitations.Add(new Invitation { SiteGuid = "site-2", InviterEmail = "carol@example.com", InviteeEmail = Email });
@@ -183,11 +209,19 @@ namespace Veldafen.Tests
             Until(app, "carol@example.com has invited you to share the site 'Barn'", "tap Go to My Site");
             Until(app, "Barn", "tap Accept");
             Eventually(() => Sites.Single().Name == "Barn");
+        }
 
+        [Fact]
+        public void SiteIsSharedByEmailAndAWrongEmailRefusedByTheForm()
+        {
+            var cabin = new CloudSite { Guid = "site-3", Name = "Cabin", Members = { Email } };
+            _cloud.State.Sites.Add(cabin);
+            using var app = LogIn(cabin);
             OpenSitesList(app);
-            Assert.Contains("[button: Share] (disabled)", Run(app, "tap icon\ntap icon\ntype name@example.com bob@example"));
+
+            Assert.Contains("[button: Share] (disabled)", Run(app, "tap 2nd icon\ntap icon\ntype name@example.com bob@example"));
             Until(app, "Successfully Added!", "type name@example.com bob@example.com\ntap Share");
-            Assert.Contains(_cloud.State.Invitations, i => i.SiteGuid == "site-2" && i.InviteeEmail == "bob@example.com" && i.InviterEmail == Email);
+            Assert.Contains(_cloud.State.Invitations, i => i.SiteGuid == cabin.Guid && i.InviteeEmail == "bob@example.com" && i.InviterEmail == Email);
         }
 
         [Fact]
@@ -202,7 +236,8 @@ namespace Veldafen.Tests
                 PhoneHost.PhotoFile = Path.Combine(app.DataDirectory, "photo" + photo.Length);
                 File.WriteAllBytes(PhoneHost.PhotoFile, photo);
                 // The photo tile answers once the dashboard has found a responding controller.
-                Eventually(() => Run(app, settings.Contains(key) ? "tap 2nd icon" : "tap Add Image").Contains("Choose Photo"));
+                string tap = settings.Contains(key) ? "tap 2nd icon" : "tap Add Image";
+                Eventually(() => app.Screen.Render().Contains("Choose Photo") || Run(app, tap + "\nwait 1").Contains("Choose Photo"));
                 Run(app, "tap Choose Photo");
                 Assert.Equal(photo, Newtonsoft.Json.JsonConvert.DeserializeObject<byte[]>(settings.GetValueOrDefault(key, (string)null)));
             }
@@ -220,27 +255,22 @@ namespace Veldafen.Tests
             string wrong = app.Controllers[0].LastAuthCode == "0000" ? "1111" : "0000";
             Until(app, "The verification code could not be verified", $"type Verification code {wrong}\ntap Verify Controller");
             Assert.Empty(Sites.Single().Controllers);
-            Until(app, "Verify Controller", "tap OK\ntap Continue\ntap Yes");
+            Until(app, "Verify Controller", "tap OK\ntype Serial number 1000000100\ntap Continue\ntap Yes");
             Until(app, "Congratulations!", $"type Verification code {app.Controllers[0].LastAuthCode}\ntap Verify Controller");
             Assert.Equal("1000000100", Sites.Single().Controllers.Single().Serial);
 
-            // Alerts about the controller (it answers only once job 16 runs commands through the cloud) are dismissed.
-            string shown = Run(app, "tap Go to Dashboard");
-            for (int i = 0; i < 10 && !shown.Contains("hamburger_icon"); i++)
-            {
-                shown = Run(app, shown.StartsWith("-- alert") ? "back" : "wait 0.5");
-            }
-
-            Until(app, "lxtwo-aws-1000000100", "tap hamburger_icon\ntap Controller List");
+            Until(app, "lxtwo-aws-1000000100", "tap Go to Dashboard\ntap hamburger_icon\ntap Controller List");
 
             // A rename the cloud refuses (another user took the controller off the site) keeps the old name.
+            Settled(app, "tap lxtwo-aws-1000000100");
             CloudController added = Sites.Single().Controllers.Single();
             Sites.Single().Controllers.Clear();
-            Run(app, "tap lxtwo-aws-1000000100\ntype Enter controller name Porch\ntap Save");
+            Run(app, "type Enter controller name Porch\ntap Save");
             Assert.DoesNotContain("Porch", Until(app, "lxtwo-aws-1000000100", "tap OK"));
             Sites.Single().Controllers.Add(added);
 
-            Until(app, "Boathouse", "tap lxtwo-aws-1000000100\ntype Enter controller name Boathouse\ntap Save");
+            Settled(app, "tap lxtwo-aws-1000000100");
+            Until(app, "Boathouse", "type Enter controller name Boathouse\ntap Save");
             Assert.Equal("Boathouse", Sites.Single().Controllers.Single().Name);
             Run(app, "tap Boathouse\ntap Delete Controller\ntap Delete");
             Eventually(() => Sites.Single().Controllers.Count == 0 && !app.Screen.Render().Contains("Boathouse"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -6,7 +7,9 @@ using System.Threading.Tasks;
 using SkiaSharp.Views.Forms;
 using Stubs;
 using Stubs.Controller;
+using Veldafen.Models.Controller;
 using Veldafen.Services.Data;
+using Veldafen.Services.Data.Controller;
 using Veldafen.ViewModels;
 using Veldafen.Views.Effects;
 using Xamarin.Forms;
@@ -18,14 +21,26 @@ namespace Veldafen.Tests
     /// <summary>Job 8: colours, on the classic pages (Colors tab) and the new ones (a group's colour).</summary>
     public class ColorJobsTests
     {
-        /// <summary>Starts the app with one controller on 127.0.0.<paramref name="host"/> and waits until discovery has found it.</summary>
+        /// <summary>
+        /// Starts the app, adds a controller on 127.0.0.<paramref name="host"/> by its address and lets
+        /// the app run that one only (discovery may find other developers' controllers), with its
+        /// lists loaded from it.
+        /// </summary>
         internal static AppHarness Start(int host, bool newDashboard = false)
         {
-            var app = AppHarness.Start(
-                new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104, ["NewDashboard"] = newDashboard },
-                AppHarness.Controller(host, "lxtwo-cj" + host));
+            var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104, ["NewDashboard"] = newDashboard });
+            Eventually(() => !app.Screen.Render().Contains("Loading controllers"), 30);
+            app.AddController(AppHarness.Controller(host, "lxtwo-cj" + host));
+            var comm = app.Resolve<IControllerCommAndData>();
             var session = app.Resolve<ISessionData>();
-            Eventually(() => MainThread.Invoke(() => session.ControllersFound.Any(c => c.Name == "lxtwo-cj" + host)), 30);
+            MainThread.RunAsync(async () =>
+            {
+                comm.ControllersFound = new ConcurrentBag<VeldafenController>(comm.ControllersFound.Where(c => c.IpAddress == "127.0.0." + host));
+                await comm.OnDiscoveryStoppedAsync();
+                await session.GetThemesForUseInApp();
+                await session.GetGroupsForUseInAppAsync();
+                await session.GetColorsFromAllControllersAsync();
+            }).Wait();
             app.Screen.WaitIdle();
             return app;
         }
@@ -41,6 +56,32 @@ namespace Veldafen.Tests
             Assert.True(condition());
         }
 
+        /// <summary>Runs the commands, each as soon as the screen offers what it names (as a user waits for a page).</summary>
+        internal static string Run(AppHarness app, string commands)
+        {
+            foreach (string line in commands.Split('\n'))
+            {
+                for (int i = 0; ; i++)
+                {
+                    try
+                    {
+                        app.Run(line);
+                        break;
+                    }
+                    catch (InvalidOperationException e) when (i < 50)
+                    {
+                        Thread.Sleep(200);
+                        if (i == 49)
+                        {
+                            throw new InvalidOperationException(e.Message + " on\n" + app.Screen.Render());
+                        }
+                    }
+                }
+            }
+
+            return app.Screen.Render();
+        }
+
         internal static T Shown<T>() where T : class => MainThread.Invoke(() => Platform.ShownPages.Last().BindingContext as T);
 
         private static ColorState Color(AppHarness app, int id) => app.Controllers[0].Colors.Single(c => c.Id == id);
@@ -50,8 +91,8 @@ namespace Veldafen.Tests
         [Fact]
         public void ColorListShowsTheControllersColoursThenFreeSlotsAndWheelColours()
         {
-            using var app = Start(40);
-            string shown = app.Run("tap Colors");
+            using var app = Start(50);
+            string shown = Run(app, "tap Colors");
 
             Assert.Contains("- C1 C2 C3", shown);
             var list = Shown<ColorsPageViewModel>().ColorList;
@@ -64,8 +105,8 @@ namespace Veldafen.Tests
         [Fact]
         public void ButtonsStepHueAndSaturationAndSaveSendsThem()
         {
-            using var app = Start(41);
-            app.Run("tap Colors\ntap 1st EditColorButton\ntap IncreaseHueButton\ntap IncreaseHueButton\ntap DecreaseSatButton\ntap Save");
+            using var app = Start(51);
+            Run(app, "tap Colors\ntap 1st EditColorButton\ntap IncreaseHueButton\ntap IncreaseHueButton\ntap DecreaseSatButton\ntap Save");
 
             Eventually(() => Is(Color(app, 1), 32, 39));
         }
@@ -73,19 +114,19 @@ namespace Veldafen.Tests
         [Fact]
         public void NewPageStepperAndFieldEditAGroupsColour()
         {
-            using var app = Start(42, newDashboard: true);
-            string shown = app.Run("tap Groups\ntap C1\ntap 1st icon\nslide Hue 45\ntype SatEntry 55");
+            using var app = Start(52, newDashboard: true);
+            string shown = Run(app, "tap Groups\ntap C1\ntap 1st icon\nslide Hue 45\ntype SatEntry 55");
             Assert.Contains("[stepper 45]", shown);
 
-            app.Run("tap Save");
+            Run(app, "tap Save");
             Eventually(() => Is(Color(app, 1), 45, 55));
         }
 
         [Fact]
         public void CanvasTouchPicksTheColourUnderTheFinger()
         {
-            using var app = Start(43);
-            app.Run("tap Colors\ntap 1st EditColorButton");
+            using var app = Start(53);
+            Run(app, "tap Colors\ntap 1st EditColorButton");
             MainThread.Invoke(() =>
             {
                 // As the phone lays out and draws the spectrum (360 x 303: one pixel a hue, three a
@@ -97,7 +138,7 @@ namespace Veldafen.Tests
                 effect.OnTouchAction((Element)effect.Element, new TouchActionEventArgs(1, TouchActionType.Released, new Point(250.5, 31.5), false));
             });
             Eventually(() => Shown<ColorDetailsPageViewModel>().SelectedColor.HueInt == 250);
-            app.Run("tap Save");
+            Run(app, "tap Save");
 
             Eventually(() => Is(Color(app, 1), 250, 90));
         }
@@ -105,20 +146,20 @@ namespace Veldafen.Tests
         [Fact]
         public void TestGroupIsLitWithTheColourAndCleared()
         {
-            using var app = Start(44);
-            app.Run("tap Colors\ntap 2nd EditColorButton\ntype HueEntry 10\ntap Turn On Test Group");
+            using var app = Start(54);
+            Run(app, "tap Colors\ntap 2nd EditColorButton\ntype HueEntry 10\ntap Turn On Test Group");
             Eventually(() => app.Controllers[0].TestGroup == (1, 2) && Is(Color(app, 2), 10, 90));
 
-            app.Run("tap Turn Off Test Group");
+            Run(app, "tap Turn Off Test Group");
             Eventually(() => app.Controllers[0].TestGroup == null);
         }
 
         [Fact]
         public void DeletedColourBecomesAFreeSlotOnTheController()
         {
-            using var app = Start(45, newDashboard: true);
-            Assert.Contains("Are you sure you want to delete this color?", app.Run("tap Groups\ntap C2\ntap 2nd icon\ntap Delete"));
-            app.Run("tap Delete");
+            using var app = Start(55, newDashboard: true);
+            Assert.Contains("Are you sure you want to delete this color?", Run(app, "tap Groups\ntap C2\ntap 2nd icon\ntap Delete"));
+            Run(app, "tap Delete");
 
             Eventually(() => Is(Color(app, 2), 180, 0));
         }
@@ -128,19 +169,19 @@ namespace Veldafen.Tests
         [InlineData("SatEntry 5x")]
         public void ColourOutOfRangeOrNotANumberIsRefusedWithAMessage(string field)
         {
-            using var app = Start(46);
-            string shown = app.Run("tap Colors\ntap 1st EditColorButton\ntype " + field + "\ntap Save");
+            using var app = Start(56);
+            string shown = Run(app, "tap Colors\ntap 1st EditColorButton\ntype " + field + "\ntap Save");
 
             Assert.Contains("Unable to Save Color", shown);
             Assert.True(Is(Color(app, 1), 30, 40));
-            Assert.Contains("Edit Color", app.Run("tap OK"));
+            Assert.Contains("Edit Color", Run(app, "tap OK"));
         }
 
         [Fact]
         public void ColourWheelSlotCannotBeEdited()
         {
-            using var app = Start(47);
-            string shown = app.Run("tap Colors\ntap 251st EditColorButton");
+            using var app = Start(57);
+            string shown = Run(app, "tap Colors\ntap 251st EditColorButton");
 
             Assert.Contains("Cannot Edit Color Wheel", shown);
             Assert.DoesNotContain(app.Controllers[0].Commands, c => c.Name == "ColorListSet");
@@ -149,11 +190,11 @@ namespace Veldafen.Tests
         [Fact]
         public void BackFromANewColourPageAfterATestPutsTheOriginalColourBack()
         {
-            using var app = Start(48, newDashboard: true);
-            app.Run("tap Groups\ntap C1\ntap 1st icon\nslide Hue 90\ntap Start Test");
+            using var app = Start(58, newDashboard: true);
+            Run(app, "tap Groups\ntap C1\ntap 1st icon\nslide Hue 90\ntap Start Test");
             Eventually(() => Is(Color(app, 1), 90, 40));
 
-            app.Run("tap Back");
+            Run(app, "tap Back");
             Eventually(() => Is(Color(app, 1), 30, 40));
         }
     }

@@ -29,12 +29,8 @@ namespace Veldafen.Tests
             };
         }
 
-        private string _name;
-        private readonly System.Diagnostics.Stopwatch _sw = System.Diagnostics.Stopwatch.StartNew();
-
         public void Dispose()
         {
-            System.IO.File.AppendAllText("/tmp/sj-time.txt", _name + " " + _sw.ElapsedMilliseconds + "\n");
             PhoneHost.Show = Console.WriteLine;
         }
 
@@ -59,7 +55,6 @@ namespace Veldafen.Tests
         [Fact]
         public void NewDashboardSwitchOpensItOnTheNextStartAndTheMenuGoesBackToTheOriginalApp()
         {
-            _name = "NewDashboardSwitchOpensItOnTheNextStartAndTheMenuGoesBackToTheOriginalApp";
             // Cloud mode without a login: each dashboard start says the credentials are not valid.
             using var app = AppHarness.Start(Seen(cloud: true));
             app.Run("tap OK\ntap settings\ntoggle New Dashboard\ntap OK");
@@ -78,7 +73,6 @@ namespace Veldafen.Tests
         [Fact]
         public void FavoritesSwitchShowsTheDashboardSectionAndTurnsItOff()
         {
-            _name = "FavoritesSwitchShowsTheDashboardSectionAndTurnsItOff";
             using var app = AppHarness.Start(Seen(cloud: true));
 
             Assert.Contains("Favorites is a beta feature", app.Run("tap OK\ntap settings\ntoggle Favorites"));
@@ -92,19 +86,17 @@ namespace Veldafen.Tests
         [Fact]
         public void NewDashboardNeedsCloudAccessSoTheSwitchGoesBackOff()
         {
-            _name = "NewDashboardNeedsCloudAccessSoTheSwitchGoesBackOff";
             using var app = AppHarness.Start(Seen());
 
             Assert.Contains("-- alert: Cloud Access Required --", app.Run("tap settings\ntoggle New Dashboard"));
             string shown = app.Run("tap OK");
-            Assert.Contains("New Dashboard\n[switch off]", shown.Replace("\r", ""));
+            Assert.Contains("Veldafen Cloud Mode\n[switch off]\nEarly Access\nNew Dashboard\n[switch off]", shown.Replace("\r", ""));
             Assert.False(app.Resolve<IAppSettings>().IsNewDashboardEnabled());
         }
 
         [Fact]
         public void SendFeedbackComposesTheEmailWithDeviceAndControllerDetails()
         {
-            _name = "SendFeedbackComposesTheEmailWithDeviceAndControllerDetails";
             using var app = AppHarness.Start(Seen(), AppHarness.Controller(90, "lxtwo-sj90"));
             WaitForControllers(app);
 
@@ -119,7 +111,6 @@ namespace Veldafen.Tests
         [Fact]
         public void SendFeedbackFromTheMenuWithoutAMailAccountSaysSo()
         {
-            _name = "SendFeedbackFromTheMenuWithoutAMailAccountSaysSo";
             using var app = AppHarness.Start(Seen(newDashboard: true));
             PhoneHost.HasMailAccount = false;
 
@@ -130,7 +121,6 @@ namespace Veldafen.Tests
         [Fact]
         public void HelpLinksOpenInTheBrowserAndWhatsNewOpensFromSettings()
         {
-            _name = "HelpLinksOpenInTheBrowserAndWhatsNewOpensFromSettings";
             using var app = AppHarness.Start(Seen());
 
             app.Run("tap settings\ntap Quick Start Guide\ntap Cloud Support\ntap Veldafen Technology");
@@ -147,7 +137,6 @@ namespace Veldafen.Tests
         [Fact]
         public void WhatsNewIsShownOncePerVersionAndLeftWithBack()
         {
-            _name = "WhatsNewIsShownOncePerVersionAndLeftWithBack";
             using var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 103 });
             Assert.StartsWith("== What's New ==", app.Screen.Render());
 
@@ -160,7 +149,6 @@ namespace Veldafen.Tests
         [Fact]
         public void SupportVideosShowOneVideoAtATime()
         {
-            _name = "SupportVideosShowOneVideoAtATime";
             using var app = AppHarness.Start(Seen(newDashboard: true));
 
             string shown = app.Run("tap hamburger_icon\ntap Support Videos\ntap Copy Theme");
@@ -174,7 +162,6 @@ namespace Veldafen.Tests
         [Fact]
         public void FlyoutMenuReachesEachDestination()
         {
-            _name = "FlyoutMenuReachesEachDestination";
             using var app = AppHarness.Start(Seen(newDashboard: true));
 
             Assert.Contains("[button: Original App]", app.Run("tap hamburger_icon"));
@@ -190,14 +177,12 @@ namespace Veldafen.Tests
         [Fact]
         public void PowerButtonSetBackToNoneIsNotTakenForAThemeOfThatName()
         {
-            _name = "PowerButtonSetBackToNoneIsNotTakenForAThemeOfThatName";
             using var app = AppHarness.Start(Seen(), AppHarness.Controller(91, "lxtwo-sj91"));
             // "None" is the picker's "no option selected" entry, and here also a theme's name.
-            string none = "None";
-            app.Controllers[0].Answer("ThemeListAdd", "{\"ThemeIndex\":39,\"Name\":\"" + none + "\"}");
+            app.Controllers[0].Answer("ThemeListAdd", "{\"ThemeIndex\":39,\"Name\":\"None\"}");
             WaitForControllers(app);
 
-            app.Run("tap settings\npick Power Button All Lights\npick Power Button " + none + "\ntap Back");
+            app.Run("tap settings\npick Power Button All Lights\npick Power Button None\ntap Back");
             Assert.Contains("-- alert: No Power Button Option Selected --", app.Run("toggle MasterPowerSwitch"));
             Assert.DoesNotContain(app.Controllers[0].Commands, c => c.Name == "IlluminateTheme");
         }

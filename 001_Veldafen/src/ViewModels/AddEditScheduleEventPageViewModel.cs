@@ -443,9 +443,9 @@ namespace Veldafen.ViewModels
                 IsThemesSelected = true;
                 IsGroupsSelected = false;
                 IsAllLightsSelected = false;
-                // Reapplying appearance always sets a theme back to "On", which also sets
-                // Intensity to 1 through the property setter.
-                SelectedThemeIntensity = AppResources.AddEditScheduleEventPage_On_Text;
+                // The picker shows the event's own on/off; a theme just picked arrives with
+                // Intensity 1, so it shows "On".
+                SelectedThemeIntensity = ScheduleEvent.Intensity == 1 ? AppResources.AddEditScheduleEventPage_On_Text : AppResources.AddEditScheduleEventPage_Off_Text;
             }
             else if (ScheduleEvent.GroupOrThemeName == AppResources.AppStrings_ALL_LIGHTS)
             {

@@ -530,9 +530,10 @@ namespace Veldafen.ViewModels
             string navigatedFromPage = (string)navParams["navigatedFromPage"];
             // Returning from the colour page leaves the flags and placeholder as they were set on
             // the first visit.
-            if (!string.Equals("SelectColorPage", navigatedFromPage, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals("SelectColorPage", navigatedFromPage, StringComparison.OrdinalIgnoreCase)
+                && !string.Equals("NewSelectColorPage", navigatedFromPage, StringComparison.OrdinalIgnoreCase))
             {
-                if (string.Equals(navigatedFromPage, "ThemeDetailsPage"))
+                if (string.Equals(navigatedFromPage, "ThemeDetailsPage") || string.Equals(navigatedFromPage, "NewThemeDetailsPage"))
                 {
                     DeleteButtonIsVisible = false;
                     IsGroupInTheme = true;

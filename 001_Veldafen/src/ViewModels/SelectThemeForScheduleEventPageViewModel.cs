@@ -30,8 +30,7 @@ namespace Veldafen.ViewModels
         private string _modalBusyText;
         private bool _isGettingThemes;
         /// <summary>
-        /// Position of the event's theme when the page opened. Restoring it by position assumes
-        /// ThemeIndex values match list positions.
+        /// ThemeIndex of the event's theme when the page opened (0 when the event had none).
         /// </summary>
         private int? _originalThemeIndex;
         private VeldafenSchedule _schedule;
@@ -218,15 +217,15 @@ namespace Veldafen.ViewModels
         }
 
         /// <summary>
-        /// Throws if nothing is selected or OriginalThemeIndex is null or outside the list. The
-        /// index is used as a list position, not matched against ThemeIndex.
+        /// Puts back the theme whose ThemeIndex is OriginalThemeIndex, or the first theme when none
+        /// has it (the one the page showed selected). Throws if nothing is selected.
         /// </summary>
         private async void NewOnBackButtonTapped()
         {
             var param = new NavigationParameters();
             var currentlySelectedTheme = AvailableThemes.FirstOrDefault(t => t.IsSelected);
             currentlySelectedTheme.IsSelected = false;
-            var originalTheme = AvailableThemes[(int)OriginalThemeIndex];
+            var originalTheme = AvailableThemes.FirstOrDefault(t => t.ThemeIndex == OriginalThemeIndex) ?? AvailableThemes[0];
             originalTheme.IsSelected = true;
 
             param.Add("theme", originalTheme);

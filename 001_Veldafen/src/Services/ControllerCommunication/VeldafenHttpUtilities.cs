@@ -165,7 +165,8 @@ namespace Veldafen.Services.ControllerCommunication
             if (responseMessage == null)
                 throw new Exception("No responseMessage received from controller");
 
-            if (responseMessage.Content == null)
+            // Content is never null on .NET 5 and later: a response given no content reads back as empty.
+            if (responseMessage.Content == null || responseMessage.Content.Headers.ContentLength == 0)
                 throw new Exception("No content in responseMessage received from controller");
 
             return await responseMessage.Content.ReadAsStringAsync();

@@ -53,10 +53,11 @@ namespace Veldafen.Site.ControllerSetter
             
             // Runs before the cloud call, so a missing session entry stops the rename without
             // contacting the cloud.
-            UpdateControllerNameInSessionData(controller, newControllerName);
+            var controllerInSessionData = FindControllerInSessionData(controller);
             await Execute();
             
             // Only update the controller name in memory after the lambda call is sucessful
+            controllerInSessionData.CustomName = _newControllerName;
             controller.CustomName = _newControllerName;
         }
 
@@ -96,7 +97,7 @@ namespace Veldafen.Site.ControllerSetter
         /// Matches by serial number, so only the first entry with that serial number in
         /// ControllersFound is renamed.
         /// </summary>
-        private void UpdateControllerNameInSessionData(VeldafenController controller, string newControllerName)
+        private VeldafenController FindControllerInSessionData(VeldafenController controller)
         {
             var controllerInSessionData = _controllerCommAndData.ControllersFound
                 .FirstOrDefault(sdController => sdController.SerialNumber == controller.SerialNumber);
@@ -105,8 +106,8 @@ namespace Veldafen.Site.ControllerSetter
             {
                 throw new Exception(AppResources.ControllerDetailsPageDialogBox_Error_Text);
             }
-                
-            controllerInSessionData.CustomName = newControllerName;
+
+            return controllerInSessionData;
         }
     }
 }

@@ -58,6 +58,10 @@ namespace Veldafen.Services.Aws.WebSocket
             {
                 await ConnectAsync(); //create a connection
 
+                // Cleared before subscribing, so only a reply to this request ends the wait, even one
+                // that comes during the publish call.
+                _responseData = null;
+
                 // Subscribes before publishing, so a fast reply on this topic has a handler.
                 await _mqttClientWrapper.SubscribeAsync( $"com/hunter/FromDevice/Veldafen/{veldafenControllerSerialNumber}", MqttMessageReceivedAsync ); //subscribe to a topic
 
@@ -125,9 +129,6 @@ namespace Veldafen.Services.Aws.WebSocket
 
         private async Task WaitForControllerResponseOrTimeout()
         {
-            // Cleared so the loop below ends only on a reply stored during this wait.
-            _responseData = null;
-
             // Time is counted by adding TICKS each pass, not by the clock. With a 10 s
             // Timeout, that is at most 100 waits of 100 ms.
             for ( var millisecondsPassed = (long) 0;
