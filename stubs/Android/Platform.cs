@@ -67,7 +67,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             application.PropertyChanged += (s, e) => ScheduleRefresh();
-            application.ModalPushed += (s, e) => ScheduleRefresh();
+            // As Android's platform does, a pushed modal page appears before its push completes
+            // (so before Prism's OnNavigatedTo).
+            application.ModalPushed += (s, e) => Refresh();
             application.ModalPopped += (s, e) => ScheduleRefresh();
             application.DescendantAdded += (s, e) => ScheduleRefresh();
             application.DescendantRemoved += (s, e) => ScheduleRefresh();

@@ -23,8 +23,7 @@ namespace Veldafen.Tests
     public sealed class CloudJobsTests : IDisposable
     {
         private const string Email = "anna.smith@example.com";
-        private static readonly TextWriter DebugLog = TextWriter.Synchronized(new StreamWriter("/tmp/c13/testcloud.log", true) { AutoFlush = true });
-        private readonly CloudStandIn _cloud = new CloudStandIn(new CloudSettings { Log = DebugLog });
+        private readonly CloudStandIn _cloud = new CloudStandIn(new CloudSettings { Log = TextWriter.Null });
 
         public CloudJobsTests()
         {
@@ -53,20 +52,27 @@ namespace Veldafen.Tests
 
         /// <summary>
         /// Starts the app with the controllers reachable through the cloud and logs in from Settings;
-        /// with a current site (kept by an earlier run) it goes on to the dashboard.
+        /// with the name of a current site (kept by an earlier run, with a controller that answers
+        /// through the cloud) it goes on to the dashboard or its controller list.
         /// </summary>
-        private AppHarness LogIn(CloudSite currentSite = null, params Stubs.Controller.ControllerSettings[] controllers)
+        private AppHarness LogIn(string currentSite = null, params Stubs.Controller.ControllerSettings[] controllers)
         {
             var settings = new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104 };
             if (currentSite != null)
             {
-                settings["AwsCurrentSiteGuid"] = currentSite.Guid;
-                settings["AwsCurrentSiteName"] = currentSite.Name;
+                var site = new CloudSite { Guid = "site-1", Name = currentSite, Members = { Email }, Controllers = { new CloudController { Serial = "1000000104", Name = "" } } };
+                _cloud.State.Sites.Add(site);
+                settings["AwsCurrentSiteGuid"] = site.Guid;
+                settings["AwsCurrentSiteName"] = site.Name;
+                var controller = AppHarness.Controller(104, "lxtwo-site", "1000000104");
+                controller.Mdns = false;
+                controllers = controllers.Append(controller).ToArray();
             }
 
             var app = AppHarness.Start(settings, controllers);
             app.Controllers.ForEach(c => _cloud.Controllers[c.Serial] = (command, request) => Task.FromResult(c.Answer(command, request)));
-            Until(app, currentSite == null ? "Welcome!" : "== Home ==", $"tap Settings\ntoggle Veldafen Cloud Mode\ntype Email {Email}\ntype Password secret\ntap Log In");
+            string shown = Run(app, $"tap Settings\ntoggle Veldafen Cloud Mode\ntype Email {Email}\ntype Password secret\ntap Log In");
+            Eventually(() => Shows(app, currentSite == null ? "Welcome!" : "== Home ==", out shown) || shown.Contains("== Controller List =="));
             return app;
         }
 
@@ -78,7 +84,6 @@ namespace Veldafen.Tests
                 Thread.Sleep(200);
             }
 
-            if (!condition()) DebugLog.WriteLine("FAILED WAIT on\n" + Environment.StackTrace);
             Assert.True(condition());
         }
 
@@ -97,20 +102,20 @@ namespace Veldafen.Tests
                         app.Run(line);
                         break;
                     }
-                    catch (InvalidOperationException e) when (i < 50)
+                    catch (InvalidOperationException e)
                     {
-                        // An alert the command does not answer (a controller that does not answer yet, say) is dismissed.
+                        if (i == 49)
+                        {
+                            throw new InvalidOperationException(e.Message + " on\n" + app.Screen.Render());
+                        }
+
+                        // An alert the command does not answer (from a controller still loading, say) is dismissed.
                         if (app.Screen.Render().StartsWith("-- alert"))
                         {
                             app.Run("back");
                         }
 
                         Thread.Sleep(200);
-                        if (i == 49)
-                        {
-                            DebugLog.WriteLine("FAILED RUN " + e.Message + " on\n" + app.Screen.Render() + Environment.StackTrace);
-                            throw new InvalidOperationException(e.Message + " on\n" + app.Screen.Render());
-                        }
                     }
                 }
             }
@@ -125,11 +130,23 @@ namespace Veldafen.Tests
             Eventually(() => shown == (shown = Run(app, "wait 2")));
         }
 
-        /// <summary>Runs the commands, then waits until the screen shows the text.</summary>
+        /// <summary>Whether the screen shows the text; an alert that does not is dismissed.</summary>
+        private static bool Shows(AppHarness app, string text, out string shown)
+        {
+            shown = app.Screen.Render();
+            if (!shown.Contains(text) && shown.StartsWith("-- alert"))
+            {
+                app.Run("back");
+            }
+
+            return shown.Contains(text);
+        }
+
+        /// <summary>Runs the commands, then waits until the screen shows the text (dismissing other alerts).</summary>
         private static string Until(AppHarness app, string text, string commands = "")
         {
             string shown = Run(app, commands);
-            try { Eventually(() => (shown = app.Screen.Render()).Contains(text)); } catch { DebugLog.WriteLine("SCREEN wanted " + text + "\n" + shown); throw; }
+            Eventually(() => Shows(app, text, out shown));
             return shown;
         }
 
@@ -180,9 +197,8 @@ namespace Veldafen.Tests
         [Fact]
         public void SiteIsRenamedWithAnAddressAndDeleted()
         {
-            var lake = new CloudSite { Guid = "site-1", Name = "Lake House", Members = { Email } };
-            _cloud.State.Sites.Add(lake);
-            using var app = LogIn(lake);
+            using var app = LogIn("Lake House");
+            CloudSite lake = Sites.Single();
             OpenSitesList(app);
 
             // A rename the cloud refuses (the site was taken off this user elsewhere) keeps the current site's name.
@@ -214,9 +230,8 @@ namespace Veldafen.Tests
         [Fact]
         public void SiteIsSharedByEmailAndAWrongEmailRefusedByTheForm()
         {
-            var cabin = new CloudSite { Guid = "site-3", Name = "Cabin", Members = { Email } };
-            _cloud.State.Sites.Add(cabin);
-            using var app = LogIn(cabin);
+            using var app = LogIn("Cabin");
+            CloudSite cabin = Sites.Single();
             OpenSitesList(app);
 
             Assert.Contains("[button: Share] (disabled)", Run(app, "tap 2nd icon\ntap icon\ntype name@example.com bob@example"));

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using SkiaSharp.Views.Forms;
 using Stubs;
 using Stubs.Controller;

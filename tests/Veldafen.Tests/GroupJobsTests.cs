@@ -1,10 +1,13 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Stubs;
 using Stubs.Controller;
 using Veldafen.Helpers;
+using Veldafen.Models.Controller;
 using Veldafen.Services.Data;
+using Veldafen.Services.Data.Controller;
 using Xunit;
 
 namespace Veldafen.Tests
@@ -15,19 +18,32 @@ namespace Veldafen.Tests
     /// </summary>
     public class GroupJobsTests
     {
-        /// <summary>Starts the app with controllers on .21 and .22 and waits until it has found both.</summary>
+        /// <summary>
+        /// Starts the app, adds controllers on .21 and .22 by their addresses and lets the app run
+        /// those two only (discovery may find other developers' controllers), lists reloaded.
+        /// </summary>
         internal static AppHarness StartWithTwoControllers(bool newDashboard, Dictionary<string, object> settings = null)
         {
             settings ??= new Dictionary<string, object>();
             settings["last_seen_whats_new_key"] = 104;
             settings["NewDashboard"] = newDashboard;
-            var app = AppHarness.Start(settings, AppHarness.Controller(21, "lxtwo-front"), AppHarness.Controller(22, "lxtwo-back"));
-            var session = app.Resolve<ISessionData>();
-            for (int i = 0; i < 150 && MainThread.Invoke(() => session.ControllersFound.Count(c => c.Name == "lxtwo-front" || c.Name == "lxtwo-back")) < 2; i++)
+            var app = AppHarness.Start(settings);
+            for (int i = 0; i < 150 && app.Screen.Render().Contains("Loading controllers"); i++)
             {
                 Thread.Sleep(200);
             }
 
+            app.AddController(AppHarness.Controller(21, "lxtwo-front"));
+            app.AddController(AppHarness.Controller(22, "lxtwo-back"));
+            var comm = app.Resolve<IControllerCommAndData>();
+            var session = app.Resolve<ISessionData>();
+            MainThread.RunAsync(async () =>
+            {
+                comm.ControllersFound = new ConcurrentBag<VeldafenController>(comm.ControllersFound.Where(c => c.IpAddress == "127.0.0.21" || c.IpAddress == "127.0.0.22"));
+                await comm.OnDiscoveryStoppedAsync();
+                await session.GetThemesForUseInApp();
+                await session.GetGroupsForUseInAppAsync();
+            }).Wait();
             app.Screen.WaitIdle();
             return app;
         }
@@ -81,9 +97,14 @@ namespace Veldafen.Tests
         {
             using var app = StartWithTwoControllers(true);
             MainThread.Invoke(() => app.Resolve<ISetupWizard>().Activate());
-            Assert.Contains("Add Groups", app.Run("tap Groups\ntap Home"));
+            // The wizard asks when the dashboard shows again (here after the side menu closes).
+            Assert.Contains("-- alert: Add Groups --", app.Run("tap hamburger_icon\ntap icon_close_filled"));
 
-            string shown = app.Run("tap Yes\ntap Multiple Groups\ntype Number 2\ntap Next\ntap 3rd checkbox_unchecked\ntap Save\ntap Groups");
+            string shown = app.Run("tap Yes\ntap Multiple Groups\ntype Number 2\ntap Next\ntap 3rd checkbox_unchecked\ntap Save");
+
+            // The wizard's next step comes from the groups tab, which shows the groups just added.
+            Assert.Contains("-- alert: Add Themes --", shown);
+            shown = app.Run("tap No");
 
             Assert.Contains("- 6: Group 6 0% C1", shown);
             AssertOnBoth(app, 5, "Group 5", 0);
@@ -132,10 +153,16 @@ namespace Veldafen.Tests
         public void DeletesAGroup(bool newDashboard, string openDetails)
         {
             using var app = StartWithTwoControllers(newDashboard);
-            string shown = app.Run("tap Groups\n" + openDetails + "\ntap Delete\ntap Delete");
+            app.Run("tap Groups\n" + openDetails + "\ntap Delete\ntap Delete");
 
-            Assert.DoesNotContain("Trees", shown);
+            // The page goes back at once; the list follows when the controllers have deleted it.
+            for (int i = 0; i < 50 && app.Controllers.Any(c => Group(c, 3) != null); i++)
+            {
+                Thread.Sleep(100);
+            }
+
             Assert.All(app.Controllers, c => Assert.Null(Group(c, 3)));
+            Assert.DoesNotContain("Trees", app.Run("wait 0.5"));
         }
 
         /// <summary>Each form refuses a bad name with its message; nothing reaches the controllers.</summary>

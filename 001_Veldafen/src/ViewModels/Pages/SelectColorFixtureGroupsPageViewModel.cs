@@ -292,8 +292,9 @@ namespace Veldafen.ViewModels.Pages
                 }
 
                 // Instead of navigating with parameters, this variant announces the added groups
-                // through an event and returns to the root page.
+                // and asks for the groups tab through events, and returns to the root page.
                 EventAggregator.GetEvent<GroupsAddedEvent>().Publish(GroupList);
+                EventAggregator.GetEvent<NavToTabRequestedEvent>().Publish(nameof(Views.NewGroupsPage));
 
                 await TestableGoBackToRootAsync(NavigationService);
             }

@@ -1,3 +1,5 @@
+using System.Linq;
+using Veldafen.Services;
 using Veldafen.Services.ViewHelpers;
 using Veldafen.Views.CustomRenderers;
 using Xamarin.Forms;
@@ -24,6 +26,9 @@ namespace Veldafen.Views.Pages
             NavigationPage.SetHasNavigationBar(this, false);
 
             VeldafenTabbedPageHelperService.SetScheduleTabVisibility(Children, new NewSchedulesPage());
+
+            // A page that finishes on a tab's behalf asks for it by the tab page's type name.
+            Globals.GlobalEventAggregator.GetEvent<NavToTabRequestedEvent>().Subscribe(tab => CurrentPage = Children.FirstOrDefault(page => page.GetType().Name == tab) ?? CurrentPage);
         }
     }
 }
