@@ -64,7 +64,7 @@ namespace Android.App
 
         /// <summary>
         /// Only the image chooser (GET_CONTENT of an image type, possibly wrapped in a chooser) is
-        /// answered: with the file that PhoneHost.PhotoFile names, or cancelled when it is null.
+        /// answered: with the file that PhoneHost.PhotoFile names, or cancelled when there is none.
         /// The answer arrives later on the main thread, as Android delivers it.
         /// </summary>
         public void StartActivityForResult(Intent intent, int requestCode)
@@ -72,7 +72,7 @@ namespace Android.App
             Intent target = intent.Action == Intent.ActionChooser ? intent.ChooserTarget : intent;
             bool image = target?.Action == Intent.ActionGetContent && (target.Type ?? "").StartsWith("image/");
             string photo = PhoneHost.PhotoFile;
-            Intent data = image && photo != null ? new Intent { Data = Android.Net.Uri.Parse("file://" + Path.GetFullPath(photo)) } : null;
+            Intent data = image && File.Exists(photo) ? new Intent { Data = Android.Net.Uri.Parse("file://" + Path.GetFullPath(photo)) } : null;
             PhoneHost.Show(data != null ? "(the image chooser picks " + photo + ")" : "(the chooser is cancelled)");
             MainThread.Post(() => OnActivityResult(requestCode, data != null ? Result.Ok : Result.Canceled, data));
         }
