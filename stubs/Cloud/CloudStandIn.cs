@@ -93,7 +93,9 @@ namespace Stubs.Cloud
 
         private Task RouteAsync(HttpContext context)
         {
-            if (Routes.TryGetValue(context.Request.Host.Host, out var service) || Routes.TryGetValue(Http.Credential(context.Request).Service ?? string.Empty, out service))
+            // An anonymous S3 request to the endpoint's address names the bucket in its path.
+            if (Routes.TryGetValue(context.Request.Host.Host, out var service) || Routes.TryGetValue(Http.Credential(context.Request).Service ?? string.Empty, out service)
+                || (context.Request.Path.StartsWithSegments("/" + S3Bucket.BucketName) && Routes.TryGetValue("s3", out service)))
             {
                 return service(context);
             }

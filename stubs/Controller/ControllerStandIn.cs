@@ -108,8 +108,6 @@ namespace Stubs.Controller
             }
         }
 
-        public bool CheckAuthCode(string code) => code != null && code == LastAuthCode;
-
         /// <summary>
         /// Answers one command: Status 0 with the reply fields on success, Status 1 for a malformed
         /// request, an unknown command or an unknown group, colour or theme.

@@ -124,6 +124,13 @@ namespace Veldafen.Tests
 
         public void Dispose()
         {
+            // An alert left open keeps the code awaiting it pending, and the next test's app would
+            // then never settle: answer it as the back key does.
+            for (int i = 0; i < 5 && Screen.Render().StartsWith("-- "); i++)
+            {
+                Run("back");
+            }
+
             Controllers.ForEach(c => c.Dispose());
         }
     }

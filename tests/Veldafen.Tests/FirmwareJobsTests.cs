@@ -18,7 +18,7 @@ namespace Veldafen.Tests
 {
     /// <summary>
     /// Job 11: the firmware update at the start, against the cloud stand-in's bucket on 127.0.0.1:443
-    /// (where the hosts entry sends veldafen-firmware-prod.s3.amazonaws.com) holding the files of
+    /// (AWS_ENDPOINT_URL_S3; the controllers fetch at the bucket's host name) holding the files of
     /// stubs/Cloud/firmware, of the stand-in controller's own versions (FpApp 10.03, WiFiApp 02.10,
     /// WiFiChip 1.2.29, Chassis 01.07, ...).
     /// </summary>
@@ -28,6 +28,7 @@ namespace Veldafen.Tests
 
         public FirmwareJobsTests()
         {
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", "https://127.0.0.1");
             _cloud.Start();
         }
 
@@ -139,6 +140,7 @@ namespace Veldafen.Tests
             {
                 public Bucket()
                 {
+                    Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", "https://127.0.0.1");
                     Cloud.S3.Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "veldafen-bucket-" + Guid.NewGuid().ToString("N"))).FullName;
                     Cloud.Start();
                     App = Start("FpBoot=99.99", "FpApp=99.99", "WiFiBoot=99.99", "WiFiApp=99.99", "WiFiChip=99.99.99", "Chassis=99.99");
