@@ -89,8 +89,13 @@ namespace Xamarin.Forms.Platform.Android
             return provider as IVisualElementRenderer;
         }
 
-        /// <summary>The native control of the element's renderer (null when it has none).</summary>
-        public static AView GetControl(VisualElement element) => (GetRenderer(element) as INativeControlHolder)?.NativeControl;
+        /// <summary>The native control of the element's renderer, or of its effects when it has no renderer (null when it has neither).</summary>
+        public static AView GetControl(VisualElement element)
+        {
+            IEffectControlProvider provider = null;
+            Current?.attached.TryGetValue(element, out provider);
+            return (provider as INativeControlHolder)?.NativeControl;
+        }
 
         internal static void RegisterEffect(Effect effect, global::Android.Views.ViewGroup container, AView control)
         {
@@ -334,12 +339,14 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>Effects of an element without an exported renderer get a plain native view.</summary>
-        sealed class EffectHost : IEffectControlProvider
+        sealed class EffectHost : IEffectControlProvider, INativeControlHolder
         {
             readonly Element element;
             AView control;
 
             public EffectHost(Element element) => this.element = element;
+
+            public AView NativeControl => control;
 
             public void RegisterEffect(Effect effect)
             {

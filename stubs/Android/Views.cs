@@ -19,14 +19,28 @@ namespace Android.Views
         Cancel = 3,
     }
 
+    /// <summary>One finger's touch at a point of the view, in pixels.</summary>
     public sealed class MotionEvent
     {
+        float x;
+        float y;
+
         public MotionEventActions Action { get; private set; }
+
+        public MotionEventActions ActionMasked => Action;
+
+        public int ActionIndex => 0;
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
         {
-            return new MotionEvent { Action = action };
+            return new MotionEvent { Action = action, x = x, y = y };
         }
+
+        public float GetX() => x;
+
+        public float GetY() => y;
+
+        public int GetPointerId(int pointerIndex) => pointerIndex;
     }
 
     public class View

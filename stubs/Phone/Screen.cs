@@ -1,5 +1,5 @@
 // Stand-in for the phone's screen and finger: shows the app's shown page as text and acts on its
-// elements as a user would (tap, type, toggle, pick, press/release, slide, back). Alerts and
+// elements as a user would (tap, type, toggle, pick, press/release, touch, slide, back). Alerts and
 // action sheets come from Xamarin.Forms' own signals and are answered by tapping their buttons.
 using System;
 using System.Collections;
@@ -93,6 +93,10 @@ namespace Stubs.Phone
                 case "release":
                     Touch(rest, MotionEventActions.Up);
                     break;
+                case "touch":
+                    Match at = Regex.Match(rest, @"^(.+) ([\d.]+),([\d.]+)$");
+                    TouchAt(at.Groups[1].Value, double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture), double.Parse(at.Groups[3].Value, CultureInfo.InvariantCulture));
+                    break;
                 case "slide":
                     int cut = rest.LastIndexOf(' ');
                     Slide(cut > 0 ? rest.Substring(0, cut) : "", double.Parse(rest.Substring(cut + 1), CultureInfo.InvariantCulture));
@@ -111,7 +115,7 @@ namespace Stubs.Phone
                 case "quit":
                     return false;
                 default:
-                    throw new ArgumentException("unknown command: " + verb + " (tap, type, toggle, pick, press, release, slide, pull, back, show, wait, quit)");
+                    throw new ArgumentException("unknown command: " + verb + " (tap, type, toggle, pick, press, release, touch, slide, pull, back, show, wait, quit)");
             }
 
             return true;
@@ -209,6 +213,42 @@ namespace Stubs.Phone
                 {
                     button.SendReleased();
                 }
+            });
+        }
+
+        /// <summary>
+        /// Puts a finger down and lifts it at a point of the canvas with the name, in its units: the
+        /// nearest view (its own or a container's) with a touch listener gets it, in pixels. Nothing
+        /// lays pages out here, so a canvas without a size first gets the screen's width and its
+        /// requested height, as a full-width canvas on the phone.
+        /// </summary>
+        public void TouchAt(string text, double x, double y)
+        {
+            MainThread.Invoke(() =>
+            {
+                Node node = Find(Collect().Where(n => n.Kind == "canvas"), text, 1, Names)
+                    ?? throw new InvalidOperationException("no canvas called '" + text + "'");
+                Android.Util.DisplayMetrics metrics = Android.App.Application.Context.Resources.DisplayMetrics;
+                var canvas = (VisualElement)node.Element;
+                if (canvas.Width <= 0)
+                {
+                    canvas.Layout(new Rectangle(0, 0, metrics.WidthPixels / metrics.Density, canvas.HeightRequest));
+                }
+
+                for (VisualElement element = canvas; element != null; element = element.Parent as VisualElement)
+                {
+                    if (Platform.GetControl(element) is Android.Views.View view
+                        && view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (float)(x * metrics.Density), (float)(y * metrics.Density), 0)))
+                    {
+                        view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, (float)(x * metrics.Density), (float)(y * metrics.Density), 0));
+                        return;
+                    }
+
+                    x += element.X;
+                    y += element.Y;
+                }
+
+                throw new InvalidOperationException("nothing takes a touch on '" + text + "'");
             });
         }
 
@@ -500,6 +540,9 @@ namespace Stubs.Phone
                         break;
                     case ItemsView items:
                         WalkItems(items);
+                        return;
+                    case View canvas when canvas.GetType().FullName == "SkiaSharp.Views.Forms.SKCanvasView":
+                        Add(element, "canvas", canvas.AutomationId, "[canvas: " + canvas.AutomationId + "]", null);
                         return;
                     case View segments when segments.GetType().FullName == "Plugin.Segmented.Control.SegmentedControl":
                         List<string> options = ((IEnumerable)segments.GetType().GetProperty("Children").GetValue(segments))

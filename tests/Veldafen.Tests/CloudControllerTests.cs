@@ -92,13 +92,15 @@ namespace Veldafen.Tests
             _cloud.Lambdas.ControllerReplied -= _cloud.Broker.Publish;
 
             var controller = VeldafenCloudController.Create(Serial, "Porch");
+            int asked = app.Controllers[0].Commands.Count(c => c.Name == "ControllerName");
             var watch = Stopwatch.StartNew();
             var result = await app.Resolve<IVeldafenHttpUtilities>().PostCommandToControllerAsync(controller, "ControllerName", "", 1);
 
             Assert.False(result.CallWasSuccessful);
             Assert.False(controller.IsResponding);
             Assert.InRange(watch.Elapsed.TotalSeconds, 9, 20);
-            Assert.Equal("ControllerName", app.Controllers[0].Commands.Last().Name);
+            // The controller got the command (the app's own refreshes may come after it).
+            Assert.True(app.Controllers[0].Commands.Count(c => c.Name == "ControllerName") > asked);
         }
     }
 }

@@ -3,14 +3,12 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using SkiaSharp.Views.Forms;
 using Stubs;
 using Stubs.Controller;
 using Veldafen.Models.Controller;
 using Veldafen.Services.Data;
 using Veldafen.Services.Data.Controller;
 using Veldafen.ViewModels;
-using Veldafen.Views.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -125,21 +123,14 @@ namespace Veldafen.Tests
         public void CanvasTouchPicksTheColourUnderTheFinger()
         {
             using var app = Start(53);
-            Run(app, "tap Colors\ntap 1st EditColorButton");
-            MainThread.Invoke(() =>
-            {
-                // As the phone lays out and draws the spectrum (360 x 303: one pixel a hue, three a
-                // saturation step), then as a platform TouchEffect reports a tap: 002 has none.
-                Page page = Platform.ShownPages.Last();
-                page.FindByName<SKCanvasView>("ColorSpectrumCanvas").Layout(new Rectangle(0, 0, 360, 303));
-                var effect = page.FindByName<SKCanvasView>("ColorSpectrumCanvas").Parent.Effects.OfType<TouchEffect>().Single();
-                effect.OnTouchAction((Element)effect.Element, new TouchActionEventArgs(1, TouchActionType.Pressed, new Point(250.5, 31.5), true));
-                effect.OnTouchAction((Element)effect.Element, new TouchActionEventArgs(1, TouchActionType.Released, new Point(250.5, 31.5), false));
-            });
-            Eventually(() => Shown<ColorDetailsPageViewModel>().SelectedColor.HueInt == 250);
+
+            // The spectrum is the screen's width (411 dp: 1.14 a hue) and 300 high (3 a saturation step).
+            string shown = Run(app, "tap Colors\ntap 1st EditColorButton\ntouch ColorSpectrumCanvas 200,40");
+            Assert.Contains("[entry : 175]", shown);
+            Assert.Contains("[entry : 87]", shown);
             Run(app, "tap Save");
 
-            Eventually(() => Is(Color(app, 1), 250, 90));
+            Eventually(() => Is(Color(app, 1), 175, 87));
         }
 
         [Fact]
