@@ -82,19 +82,17 @@ namespace Xamarin.Forms.Platform.Android
         public static IReadOnlyList<Page> ShownPages => Current?.shown ?? new List<Page>();
 
         /// <summary>The exported renderer attached to the element, if any.</summary>
-        public static IVisualElementRenderer GetRenderer(VisualElement element)
-        {
-            IEffectControlProvider provider = null;
-            Current?.attached.TryGetValue(element, out provider);
-            return provider as IVisualElementRenderer;
-        }
+        public static IVisualElementRenderer GetRenderer(VisualElement element) => Attached(element) as IVisualElementRenderer;
 
         /// <summary>The native control of the element's renderer, or of its effects when it has no renderer (null when it has neither).</summary>
-        public static AView GetControl(VisualElement element)
+        public static AView GetControl(VisualElement element) => (Attached(element) as INativeControlHolder)?.NativeControl;
+
+        /// <summary>The renderer, or the host of the effects, attached to the element.</summary>
+        static IEffectControlProvider Attached(VisualElement element)
         {
             IEffectControlProvider provider = null;
             Current?.attached.TryGetValue(element, out provider);
-            return (provider as INativeControlHolder)?.NativeControl;
+            return provider;
         }
 
         internal static void RegisterEffect(Effect effect, global::Android.Views.ViewGroup container, AView control)

@@ -237,10 +237,12 @@ namespace Stubs.Phone
 
                 for (VisualElement element = canvas; element != null; element = element.Parent as VisualElement)
                 {
+                    float px = (float)(x * metrics.Density);
+                    float py = (float)(y * metrics.Density);
                     if (Platform.GetControl(element) is Android.Views.View view
-                        && view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, (float)(x * metrics.Density), (float)(y * metrics.Density), 0)))
+                        && view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, px, py, 0)))
                     {
-                        view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, (float)(x * metrics.Density), (float)(y * metrics.Density), 0));
+                        view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, px, py, 0));
                         return;
                     }
 

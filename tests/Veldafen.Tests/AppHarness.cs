@@ -104,6 +104,17 @@ namespace Veldafen.Tests
             return controller;
         }
 
+        /// <summary>Waits (up to <paramref name="seconds"/>) until the condition holds, as a user waits for the lights.</summary>
+        public static void Eventually(Func<bool> condition, int seconds = 10)
+        {
+            for (int i = 0; i < seconds * 5 && !condition(); i++)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+
+            Assert.True(condition());
+        }
+
         /// <summary>Resolves from the app's own container.</summary>
         public T Resolve<T>()
         {

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Stubs.Cloud;
 using Veldafen.Models.Controller;
 using Veldafen.Services.ControllerCommunication;
 using Xunit;
+using static Veldafen.Tests.AppHarness;
 
 namespace Veldafen.Tests
 {
@@ -49,21 +49,11 @@ namespace Veldafen.Tests
             return app;
         }
 
-        private static void Eventually(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-            {
-                Thread.Sleep(200);
-            }
-
-            Assert.True(condition());
-        }
-
         /// <summary>Runs the commands, then waits until the screen shows the text.</summary>
         private static void Until(AppHarness app, string text, string commands = "")
         {
             app.Run(commands);
-            Eventually(() => app.Screen.Render().Contains(text));
+            Eventually(() => app.Screen.Render().Contains(text), 20);
         }
 
         [Fact]
@@ -74,15 +64,15 @@ namespace Veldafen.Tests
 
             Until(app, "Evening", "tap Themes");
             app.Run("tap TurnOnThemeButton");
-            Eventually(() => controller.Themes[0].On);
+            Eventually(() => controller.Themes[0].On, 20);
 
             // The Lights switch of the nav bar, next to the page title.
             Until(app, "[switch on]");
             app.Run("toggle Themes");
-            Eventually(() => controller.Themes.All(t => !t.On) && controller.Commands.Any(c => c.Name == "ExtinguishAll"));
+            Eventually(() => controller.Themes.All(t => !t.On) && controller.Commands.Any(c => c.Name == "ExtinguishAll"), 20);
 
             app.Run("tap Groups\ntype Front Path Garden Path");
-            Eventually(() => controller.Groups[0].Name == "Garden Path");
+            Eventually(() => controller.Groups[0].Name == "Garden Path", 20);
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using Veldafen.Services.Aws.Cognito;
 using Veldafen.Services.HunterSso;
 using Veldafen.Site.CurrentSite.Interfaces;
 using Xunit;
+using static Veldafen.Tests.AppHarness;
 
 namespace Veldafen.Tests
 {
@@ -74,17 +75,6 @@ namespace Veldafen.Tests
             string shown = Run(app, $"tap Settings\ntoggle Veldafen Cloud Mode\ntype Email {Email}\ntype Password secret\ntap Log In");
             Eventually(() => Shows(app, currentSite == null ? "Welcome!" : "== Home ==", out shown) || shown.Contains("== Controller List =="));
             return app;
-        }
-
-        /// <summary>Waits as a user would (up to 10 s) until the condition holds.</summary>
-        private static void Eventually(Func<bool> condition)
-        {
-            for (int i = 0; i < 50 && !condition(); i++)
-            {
-                Thread.Sleep(200);
-            }
-
-            Assert.True(condition());
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using Veldafen.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using static Veldafen.Tests.AppHarness;
 
 namespace Veldafen.Tests
 {
@@ -40,17 +41,6 @@ namespace Veldafen.Tests
             }).Wait();
             app.Screen.WaitIdle();
             return app;
-        }
-
-        /// <summary>Waits (up to <paramref name="seconds"/>) until the condition holds, as a user waits for the lights.</summary>
-        internal static void Eventually(Func<bool> condition, int seconds = 10)
-        {
-            for (int i = 0; i < seconds * 5 && !condition(); i++)
-            {
-                Thread.Sleep(200);
-            }
-
-            Assert.True(condition());
         }
 
         /// <summary>Runs the commands, each as soon as the screen offers what it names (as a user waits for a page).</summary>

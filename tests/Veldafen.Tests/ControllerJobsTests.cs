@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using Stubs.Controller;
 using Veldafen.Models;
 using Veldafen.Models.Controller;
 using Veldafen.Services.Database;
 using Veldafen.Services.Discovery;
 using Xunit;
+using static Veldafen.Tests.AppHarness;
 
 namespace Veldafen.Tests
 {
@@ -18,25 +18,15 @@ namespace Veldafen.Tests
         private static AppHarness Started(params ControllerSettings[] controllers)
         {
             var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104 }, controllers);
-            WaitFor(() => !app.Screen.Render().Contains("Loading controllers"));
+            Eventually(() => !app.Screen.Render().Contains("Loading controllers"), 30);
             return app;
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 150 && !condition(); i++)
-            {
-                Thread.Sleep(200);
-            }
-
-            Assert.True(condition());
         }
 
         /// <summary>Runs the commands, then waits until the shown page holds every text.</summary>
         private static string RunUntil(AppHarness app, string commands, params string[] texts)
         {
             app.Run(commands);
-            WaitFor(() => texts.All(app.Screen.Render().Contains));
+            Eventually(() => texts.All(app.Screen.Render().Contains), 30);
             return app.Screen.Render();
         }
 
@@ -129,7 +119,7 @@ namespace Veldafen.Tests
             app.AddController(AppHarness.Controller(11, "lxzdc-ctl11"));
 
             app.Launch();
-            WaitFor(() => !app.Screen.Render().Contains("Loading controllers"));
+            Eventually(() => !app.Screen.Render().Contains("Loading controllers"), 30);
             RunUntil(app, "tap Controllers", "lxtwo-ctl10 Connected", "lxzdc-ctl11 Connected");
         }
 

@@ -7,6 +7,7 @@ using Stubs;
 using Stubs.Cloud;
 using Stubs.Controller;
 using Xunit;
+using static Veldafen.Tests.AppHarness;
 using static Veldafen.Tests.ColorJobsTests;
 
 namespace Veldafen.Tests
