@@ -81,6 +81,9 @@ namespace Prism.Services.Dialogs
     {
         readonly IContainerProvider _container;
 
+        /// <summary>The app this service was built in; its dialogs show on that app's top page.</summary>
+        readonly Application _app = Application.Current;
+
         public DialogService(IContainerProvider container)
         {
             _container = container;
@@ -99,7 +102,7 @@ namespace Prism.Services.Dialogs
                 ViewModelLocator.EnsureViewModel(view);
                 var dialogAware = view.BindingContext as IDialogAware
                     ?? throw new InvalidOperationException($"The view model of dialog '{name}' does not implement IDialogAware.");
-                var page = PageNavigationService.TopPage() as ContentPage
+                var page = PageNavigationService.TopPage(_app) as ContentPage
                     ?? throw new InvalidOperationException("A dialog is shown over a ContentPage, and none is shown.");
                 Show(page, view, dialogAware, callback);
                 dialogAware.OnDialogOpened(parameters ?? new DialogParameters());

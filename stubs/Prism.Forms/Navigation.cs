@@ -94,9 +94,10 @@ namespace Prism.Navigation
         /// <summary>The page this service navigates from; null for the current top page.</summary>
         internal Page Page { get; set; }
 
-        static Application App => Application.Current;
+        /// <summary>The app this service was built in: an app left running (a test's) never navigates the next one.</summary>
+        Application App { get; } = Application.Current;
 
-        static IReadOnlyList<Page> ModalStack => App?.MainPage?.Navigation.ModalStack ?? new List<Page>();
+        IReadOnlyList<Page> ModalStack => App?.MainPage?.Navigation.ModalStack ?? new List<Page>();
 
         /// <summary>True while this service pops a page itself (not the device's back key).</summary>
         static bool _servicePops;
@@ -373,13 +374,13 @@ namespace Prism.Navigation
                 return Page;
             }
 
-            return TopPage();
+            return TopPage(App);
         }
 
         /// <summary>The page the user sees: the top modal page or the main page, down through stacks and tabs.</summary>
-        internal static Page TopPage()
+        internal static Page TopPage(Application app)
         {
-            Page page = ModalStack.LastOrDefault() ?? App?.MainPage;
+            Page page = app?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app?.MainPage;
             for (Page child = page == null ? null : ChildOf(page); child != null; child = ChildOf(page))
             {
                 page = child;
@@ -388,7 +389,7 @@ namespace Prism.Navigation
             return page;
         }
 
-        static bool IsShown(Page page)
+        bool IsShown(Page page)
         {
             Element root = page;
             while (root.Parent is Page parent)

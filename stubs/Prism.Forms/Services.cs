@@ -62,6 +62,9 @@ namespace Prism.Services
 
     public class PageDialogService : IPageDialogService
     {
+        /// <summary>The app this service was built in; its dialogs show on that app's top page.</summary>
+        readonly Application _app = Application.Current;
+
         public Task DisplayAlertAsync(string title, string message, string cancelButton)
         {
             return CurrentPage().DisplayAlert(title, message, cancelButton);
@@ -81,9 +84,9 @@ namespace Prism.Services
             buttons.FirstOrDefault(b => b != null && b.Text == chosen)?.PressButton();
         }
 
-        static Page CurrentPage()
+        Page CurrentPage()
         {
-            return PageNavigationService.TopPage() ?? throw new InvalidOperationException("No page is shown.");
+            return PageNavigationService.TopPage(_app) ?? throw new InvalidOperationException("No page is shown.");
         }
     }
 

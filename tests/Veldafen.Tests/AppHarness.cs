@@ -81,9 +81,12 @@ namespace Veldafen.Tests
         /// </summary>
         public void Launch()
         {
-            typeof(Veldafen.ViewModels.MainPage.MainPageViewModel).GetField("IsInitialLaunch", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            FieldInfo initialLaunch = typeof(Veldafen.ViewModels.MainPage.MainPageViewModel).GetField("IsInitialLaunch", BindingFlags.NonPublic | BindingFlags.Static);
+            initialLaunch.SetValue(null, true);
             Screen = new Screen();
             Launcher.Launch(typeof(Veldafen.Droid.MainActivity).Assembly);
+            // As a user waits out the start's spinner: the controllers are loaded and their lights checked.
+            Eventually(() => !(bool)initialLaunch.GetValue(null), 30);
             Screen.WaitIdle();
         }
 
@@ -142,7 +145,22 @@ namespace Veldafen.Tests
                 Run("back");
             }
 
+            // The app's requests still under way finish against live controllers, so an app left
+            // running sends nothing into the next test (its settings are then the next app's).
+            WaitQuiet();
             Controllers.ForEach(c => c.Dispose());
+        }
+
+        /// <summary>Waits (up to 15 s) until the app has sent its controllers nothing for a second.</summary>
+        public void WaitQuiet()
+        {
+            int Sent() => Controllers.Sum(c => c.Commands.Count);
+            for (int i = 0, last = -1; i < 15 && Sent() != last; i++)
+            {
+                last = Sent();
+                System.Threading.Thread.Sleep(1000);
+                Screen.WaitIdle();
+            }
         }
     }
 }

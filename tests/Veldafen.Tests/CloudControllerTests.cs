@@ -79,6 +79,8 @@ namespace Veldafen.Tests
         public async Task ACommandWhoseReplyNeverComesFailsAfterTheTimeout()
         {
             using var app = LogIn();
+            // The app's own requests share the user's MQTT client id; a second connection ends the first.
+            app.WaitQuiet();
             _cloud.Lambdas.ControllerReplied -= _cloud.Broker.Publish;
 
             var controller = VeldafenCloudController.Create(Serial, "Porch");

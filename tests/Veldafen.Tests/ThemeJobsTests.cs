@@ -27,7 +27,8 @@ namespace Veldafen.Tests
             Assert.Contains("[button: Party]\nTheme B", shown.Replace("\r", ""));
 
             Run(app, "tap 2nd ic_PlayThemes");
-            Eventually(() => Theme(app, "Party").On && app.Controllers[0].Groups.Single(g => g.Number == 4).Intensity == 100);
+            // The user flips the switch once it shows the lights on.
+            Eventually(() => Theme(app, "Party").On && app.Controllers[0].Groups.Single(g => g.Number == 4).Intensity == 100 && app.Screen.Render().Contains("[switch on]"));
 
             Run(app, "toggle MasterPowerSwitch");
             Eventually(() => !Theme(app, "Party").On && app.Controllers[0].Groups.All(g => g.Intensity == 0));
