@@ -9,7 +9,8 @@ namespace Stubs.Cloud
 {
     /// <summary>
     /// Command line: --address 127.0.0.1 --port 443 --cert /etc/veldafen-cloud/cloud.crt
-    /// --key /etc/veldafen-cloud/cloud.key --controller 1000000101=http://127.0.0.101 (repeatable).
+    /// --key /etc/veldafen-cloud/cloud.key --controller 1000000101=http://127.0.0.101 (repeatable)
+    /// --beta amy@example.com (repeatable).
     /// </summary>
     public class CloudSettings
     {
@@ -22,6 +23,9 @@ namespace Stubs.Cloud
 
         /// <summary>Controllers in other processes: serial number → the controller's HTTP address.</summary>
         public Dictionary<string, string> ControllerUrls { get; } = new Dictionary<string, string>();
+
+        /// <summary>The e-mails of the users in the beta: their Beta feature flag is on.</summary>
+        public List<string> BetaUsers { get; } = new List<string>();
 
         /// <summary>Where each call and state change is printed, one line each.</summary>
         public TextWriter Log { get; set; } = Console.Out;
@@ -46,6 +50,7 @@ namespace Stubs.Cloud
                         }
                         settings.ControllerUrls[parts[0]] = parts[1].TrimEnd('/');
                         break;
+                    case "--beta": settings.BetaUsers.Add(value); break;
                     default: throw new ArgumentException("unknown setting: " + args[i]);
                 }
             }

@@ -31,7 +31,7 @@ namespace Stubs.Cloud
         {
             Settings = settings;
             Cognito = new Cognito(State, Print);
-            Lambdas = new Lambdas(State, Cognito, serial => Controllers.TryGetValue(serial, out var answer) ? answer : null, Print);
+            Lambdas = new Lambdas(State, Cognito, settings.BetaUsers, serial => Controllers.TryGetValue(serial, out var answer) ? answer : null, Print);
             S3 = new S3Bucket(Print);
             Broker = new IotBroker(State, Print);
             Lambdas.ControllerReplied += Broker.Publish;

@@ -4,7 +4,7 @@
 // function with a user's Cognito credentials, which tell the cloud who calls (else 403, as AWS
 // answers an unknown security token). An unknown function answers 404.
 //   ProvisionId {SsoUuid, SsoToken, UserEmail, FirstName, LastName} → {CognitoId, CognitoCredentials}
-//   GetFeatureFlags {} → {FeatureFlags: [{FlagName, FlagValue}]}
+//   GetFeatureFlags {} → {FeatureFlags: [{FlagName, FlagValue}]}, Beta on for CloudSettings.BetaUsers
 //   CreateSite {SiteName} → {SiteGuid}; GetSites {} → {Sites: {guid: name}}; RenameSite {SiteGuid, NewSiteName};
 //   DeleteSite {SiteGuid}; SetCurrentSite {SiteGuid}
 //   ShareSite {SiteInfo: {Guid, Name}, InviteeEmailList}; GetSiteShareInvitations {} → {SiteShareInvitationList:
@@ -34,14 +34,17 @@ namespace Stubs.Cloud
 
         private readonly CloudState _state;
         private readonly Cognito _cognito;
+        private readonly List<string> _betaUsers;
         private readonly Func<string, Func<string, string, Task<string>>> _controller;
         private readonly Action<string> _print;
 
+        /// <param name="betaUsers">The e-mails of the users in the beta.</param>
         /// <param name="controller">Serial number → the controller's answer to a command and its request JSON, or null when unreachable.</param>
-        public Lambdas(CloudState state, Cognito cognito, Func<string, Func<string, string, Task<string>>> controller, Action<string> print)
+        public Lambdas(CloudState state, Cognito cognito, List<string> betaUsers, Func<string, Func<string, string, Task<string>>> controller, Action<string> print)
         {
             _state = state;
             _cognito = cognito;
+            _betaUsers = betaUsers;
             _controller = controller;
             _print = print;
         }
@@ -106,7 +109,7 @@ namespace Stubs.Cloud
                             ["Expiration"] = account.Expiration.ToString("yyyy-MM-dd'T'HH:mm:ss'Z'")
                         });
                     case "GetFeatureFlags":
-                        return Result(true, "Feature flags.", "FeatureFlags", new JArray(new JObject { ["FlagName"] = "Beta", ["FlagValue"] = false }));
+                        return Result(true, "Feature flags.", "FeatureFlags", new JArray(new JObject { ["FlagName"] = "Beta", ["FlagValue"] = _betaUsers.Any(e => Same(e, caller.Email)) }));
 
                     case "GetSites":
                         return Result(true, "Sites.", "Sites", new JObject(SitesOf(caller).Select(s => new JProperty(s.Guid, s.Name))));

@@ -9,7 +9,8 @@ namespace Stubs.Controller
 {
     /// <summary>
     /// Settings of one controller. Command line: --address 127.0.0.2 --port 80 --name lxtwo-backyard
-    /// --serial 123456 --type lxtwo --rssi 80 --firmware FpApp=10.04,WiFiChip=1.2.30 --update-delay 1500.
+    /// --serial 123456 --type lxtwo --rssi 80 --firmware FpApp=10.04,WiFiChip=1.2.30 --update-delay 1500
+    /// --restricted.
     /// </summary>
     public class ControllerSettings
     {
@@ -43,6 +44,9 @@ namespace Stubs.Controller
         /// <summary>Answer mDNS queries on loopback.</summary>
         public bool Mdns { get; set; } = true;
 
+        /// <summary>The theme list reports that the controller does not allow theme changes.</summary>
+        public bool Restricted { get; set; }
+
         /// <summary>Where each command and state change is printed, one line each.</summary>
         public TextWriter Log { get; set; } = Console.Out;
 
@@ -54,7 +58,9 @@ namespace Stubs.Controller
 
         public static ControllerSettings Parse(string[] args)
         {
-            var settings = new ControllerSettings();
+            // --restricted is the one setting without a value.
+            var settings = new ControllerSettings { Restricted = Array.IndexOf(args, "--restricted") >= 0 };
+            args = Array.FindAll(args, a => a != "--restricted");
             for (var i = 0; i + 1 < args.Length; i += 2)
             {
                 var value = args[i + 1];

@@ -208,7 +208,7 @@ namespace Stubs.Controller
 
                 case "ThemeListGet":
                     var list = Ok("ThemeList", new JArray(_themes.Select(t => new JObject { ["Name"] = t.Name, ["ThemeIndex"] = t.Index, ["OnOff"] = t.On })));
-                    list["Restricted"] = false;
+                    list["Restricted"] = Settings.Restricted;
                     return list;
                 case "ThemeListAdd":
                     var (index, themeName) = (Int(q, "ThemeIndex"), Str(q, "Name"));

@@ -294,6 +294,15 @@ namespace Veldafen.Tests
             Assert.Single(Sites);
         }
 
+        [Fact]
+        public void UserInTheBetaSeesTheLwlVersionsOnTheClassicControllerDetails()
+        {
+            _cloud.Settings.BetaUsers.Add(Email);
+            using var app = LogIn("Lake House");
+
+            Until(app, "LWL App:", "tap hamburger_icon\ntap Original App\ntap Controllers\ntap lxtwo-aws-1000000104");
+        }
+
         [Theory]
         [InlineData("", "secret")]
         [InlineData(Email, "")]

@@ -111,6 +111,20 @@ namespace Veldafen.Tests
             Assert.Equal(2, app.Controllers[0].Themes.Count);
         }
 
+        /// <summary>A controller that restricts theme changes: the details page warns, and Save sends it nothing.</summary>
+        [Fact]
+        public void RestrictedControllerBringsAWarningAndKeepsItsThemes()
+        {
+            ControllerSettings restricted = AppHarness.Controller(61, "lxtwo-cj61");
+            restricted.Restricted = true;
+            using var app = AppHarness.Start(new Dictionary<string, object> { ["last_seen_whats_new_key"] = 104 }, restricted);
+
+            Assert.StartsWith("-- alert: Theme Changes Restricted --", Run(app, "tap Themes\ntap Evening"));
+            Run(app, "tap OK\ntype Enter Theme Name Dusk\nslide 1: Front Path 30\ntap Save");
+            app.WaitQuiet();
+            Assert.Equal("1:80 2:60 3:100", Groups(Theme(app, "Evening")));
+        }
+
         [Fact]
         public void NewAddAsksForANameBeforeGroups()
         {
