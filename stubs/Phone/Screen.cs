@@ -31,7 +31,16 @@ namespace Stubs.Phone
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Show(page, args));
         }
 
-        /// <summary>As Android's popup manager, shows only the dialogs of pages in the running app (not of an app started before).</summary>
+        /// <summary>The app running when this screen was made (one started before this screen's app).</summary>
+        readonly Application before = Application.Current;
+
+        /// <summary>The app that End has ended, if any.</summary>
+        Application ended;
+
+        /// <summary>
+        /// As Android's popup manager, shows only the dialogs of pages in the running app (not of an app
+        /// started before); a dialog of the app this screen has ended closes at once.
+        /// </summary>
         void Show(Page page, object dialog)
         {
             Element root = page;
@@ -40,7 +49,11 @@ namespace Stubs.Phone
                 root = root.Parent;
             }
 
-            if (root == Application.Current)
+            if (root == ended)
+            {
+                Answer(dialog, null);
+            }
+            else if (root == Application.Current && root != before)
             {
                 dialogs.Add(dialog);
             }
@@ -285,6 +298,23 @@ namespace Stubs.Phone
                 Node node = (text.Length == 0 ? nodes.FirstOrDefault() : Find(nodes, text, 1, n => new[] { n.Label }))
                     ?? throw new InvalidOperationException("nothing to pull to refresh");
                 node.Tap();
+            });
+        }
+
+        /// <summary>
+        /// Ends the shown app, as its process ends: its open alerts and action sheets close as the back
+        /// key closes them, and those it opens later close at once, so none of its code is left
+        /// awaiting one (an app started next would never settle).
+        /// </summary>
+        public void End()
+        {
+            MainThread.Invoke(() =>
+            {
+                ended = Application.Current;
+                while (dialogs.Count > 0)
+                {
+                    Answer(dialogs[dialogs.Count - 1], null);
+                }
             });
         }
 

@@ -83,6 +83,7 @@ namespace Veldafen.Tests
         {
             FieldInfo initialLaunch = typeof(Veldafen.ViewModels.MainPage.MainPageViewModel).GetField("IsInitialLaunch", BindingFlags.NonPublic | BindingFlags.Static);
             initialLaunch.SetValue(null, true);
+            Screen?.End();
             Screen = new Screen();
             Launcher.Launch(typeof(Veldafen.Droid.MainActivity).Assembly);
             // As a user waits out the start's spinner: the controllers are loaded and their lights checked.
@@ -138,28 +139,29 @@ namespace Veldafen.Tests
 
         public void Dispose()
         {
-            // An alert left open keeps the code awaiting it pending, and the next test's app would
-            // then never settle: answer it as the back key does.
-            for (int i = 0; i < 5 && Screen.Render().StartsWith("-- "); i++)
-            {
-                Run("back");
-            }
-
+            // The app ends with its test: an alert left open, or one it shows later (a command that
+            // fails once its controllers are gone), would keep the code awaiting it pending, and the
+            // next test's app would then never settle.
+            Screen.End();
             // The app's requests still under way finish against live controllers, so an app left
             // running sends nothing into the next test (its settings are then the next app's).
             WaitQuiet();
             Controllers.ForEach(c => c.Dispose());
         }
 
-        /// <summary>Waits (up to 15 s) until the app has sent its controllers nothing for a second.</summary>
+        /// <summary>
+        /// Waits (up to 15 rounds) until the app has sent its controllers nothing for a second and has
+        /// settled: none of its work (a pull to refresh between two discoveries, say) is under way.
+        /// </summary>
         public void WaitQuiet()
         {
             int Sent() => Controllers.Sum(c => c.Commands.Count);
-            for (int i = 0, last = -1; i < 15 && Sent() != last; i++)
+            bool settled = false;
+            for (int i = 0, last = -1; i < 15 && (Sent() != last || !settled); i++)
             {
                 last = Sent();
                 System.Threading.Thread.Sleep(1000);
-                Screen.WaitIdle();
+                settled = Screen.WaitIdle();
             }
         }
     }
