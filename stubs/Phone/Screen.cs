@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Views;
@@ -24,6 +25,19 @@ namespace Stubs.Phone
         /// <summary>Alerts and action sheets, oldest first; the last is on top.</summary>
         readonly List<object> dialogs = new List<object>();
 
+        /// <summary>
+        /// The apps that screens have ended. Their dialogs close at once for the rest of the run, even
+        /// once the screen that ended them is gone: MessagingCenter holds its subscribers weakly, so
+        /// this class subscribes for them with the table, which it holds.
+        /// </summary>
+        static readonly ConditionalWeakTable<Application, object> Ended = new ConditionalWeakTable<Application, object>();
+
+        static Screen()
+        {
+            MessagingCenter.Subscribe<Page, AlertArguments>(Ended, Page.AlertSignalName, (page, args) => CloseIfEnded(page, args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Ended, Page.ActionSheetSignalName, (page, args) => CloseIfEnded(page, args));
+        }
+
         /// <summary>Subscribe before the app starts, so no alert is missed.</summary>
         public Screen()
         {
@@ -31,32 +45,31 @@ namespace Stubs.Phone
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => Show(page, args));
         }
 
-        /// <summary>The app running when this screen was made (one started before this screen's app).</summary>
-        readonly Application before = Application.Current;
-
-        /// <summary>The app that End has ended, if any.</summary>
-        Application ended;
-
-        /// <summary>
-        /// As Android's popup manager, shows only the dialogs of pages in the running app (not of an app
-        /// started before); a dialog of the app this screen has ended closes at once.
-        /// </summary>
+        /// <summary>As Android's popup manager, shows only the dialogs of pages in the running app (not of one ended).</summary>
         void Show(Page page, object dialog)
         {
-            Element root = page;
-            while (root.Parent != null)
-            {
-                root = root.Parent;
-            }
-
-            if (root == ended)
-            {
-                Answer(dialog, null);
-            }
-            else if (root == Application.Current && root != before)
+            if (Root(page) == Application.Current && !Ended.TryGetValue(Application.Current, out _))
             {
                 dialogs.Add(dialog);
             }
+        }
+
+        static void CloseIfEnded(Page page, object dialog)
+        {
+            if (Root(page) is Application app && Ended.TryGetValue(app, out _))
+            {
+                Close(dialog, null);
+            }
+        }
+
+        static Element Root(Element element)
+        {
+            while (element.Parent != null)
+            {
+                element = element.Parent;
+            }
+
+            return element;
         }
 
         /// <summary>True once back has closed the app.</summary>
@@ -310,7 +323,7 @@ namespace Stubs.Phone
         {
             MainThread.Invoke(() =>
             {
-                ended = Application.Current;
+                Ended.AddOrUpdate(Application.Current, null);
                 while (dialogs.Count > 0)
                 {
                     Answer(dialogs[dialogs.Count - 1], null);
@@ -377,6 +390,11 @@ namespace Stubs.Phone
         void Answer(object dialog, string button)
         {
             dialogs.Remove(dialog);
+            Close(dialog, button);
+        }
+
+        static void Close(object dialog, string button)
+        {
             if (dialog is AlertArguments alert)
             {
                 alert.SetResult(button != null && button == alert.Accept);
