@@ -74,13 +74,16 @@ namespace Stubs
             }
             request.Headers.TryAddWithoutValidation("Authorization", signature.ForAuthorizationHeader);
 
-            using var response = await Http.SendAsync(request, cancellationToken);
-            var reply = await response.Content.ReadAsStringAsync(cancellationToken);
-            if (!response.IsSuccessStatusCode)
+            return await PhoneHost.AppWork(async () =>
             {
-                throw new AmazonServiceException(reply, null, response.StatusCode);
-            }
-            return reply;
+                using var response = await Http.SendAsync(request, cancellationToken);
+                var reply = await response.Content.ReadAsStringAsync(cancellationToken);
+                if (!response.IsSuccessStatusCode)
+                {
+                    throw new AmazonServiceException(reply, null, response.StatusCode);
+                }
+                return reply;
+            });
         }
     }
 }

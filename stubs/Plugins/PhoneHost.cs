@@ -2,6 +2,9 @@
 // The plugin and platform stand-ins read these; stubs/Phone and the tests set them.
 using System;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace Stubs
 {
@@ -28,5 +31,23 @@ namespace Stubs
 
         /// <summary>Image file the photo chooser answers with; null means the user cancels.</summary>
         public static string PhotoFile { get; set; }
+
+        /// <summary>
+        /// Runs the app's work on the network (a browse, a cloud request), wherever it was started
+        /// from, as an operation of the phone's main thread until it ends, so the app is not taken
+        /// as settled while it is under way.
+        /// </summary>
+        internal static async Task<T> AppWork<T>(Func<Task<T>> work)
+        {
+            Device.BeginInvokeOnMainThread(() => SynchronizationContext.Current?.OperationStarted());
+            try
+            {
+                return await work().ConfigureAwait(false);
+            }
+            finally
+            {
+                Device.BeginInvokeOnMainThread(() => SynchronizationContext.Current?.OperationCompleted());
+            }
+        }
     }
 }

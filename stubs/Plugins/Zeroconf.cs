@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DNS.Protocol;
 using DNS.Protocol.ResourceRecords;
+using Stubs;
 
 namespace Zeroconf
 {
@@ -49,18 +50,21 @@ namespace Zeroconf
             var responses = new Dictionary<string, Response>();
             var query = BuildQuery();
 
-            for (var attempt = 1; ; attempt++)
+            await PhoneHost.AppWork(async () =>
             {
-                try
+                for (var attempt = 1; ; attempt++)
                 {
-                    await ScanAsync(query, options.ScanTime, responses, callback, cancellationToken).ConfigureAwait(false);
-                    break;
+                    try
+                    {
+                        await ScanAsync(query, options.ScanTime, responses, callback, cancellationToken).ConfigureAwait(false);
+                        return responses;
+                    }
+                    catch (SocketException) when (attempt < options.Retries)
+                    {
+                        await Task.Delay(options.RetryDelay, cancellationToken).ConfigureAwait(false);
+                    }
                 }
-                catch (SocketException) when (attempt < options.Retries)
-                {
-                    await Task.Delay(options.RetryDelay, cancellationToken).ConfigureAwait(false);
-                }
-            }
+            }).ConfigureAwait(false);
 
             lock (responses)
             {
