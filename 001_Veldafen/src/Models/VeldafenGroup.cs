@@ -17,7 +17,7 @@ namespace Veldafen.Models
         public string Name
         {
             get { return _name; }
-            set { SetProperty(ref _name, value); }
+            set { if (SetProperty(ref _name, value)) RaisePropertyChanged(nameof(DisplayName)); }
         }
 
         public string DisplayName
@@ -36,7 +36,7 @@ namespace Veldafen.Models
         public string GroupNumber
         {
             get { return _groupNumber; }
-            set { SetProperty(ref _groupNumber, value); }
+            set { if (SetProperty(ref _groupNumber, value)) RaisePropertyChanged(nameof(DisplayName)); }
         }
 
         public int GroupNumberInt
@@ -53,7 +53,7 @@ namespace Veldafen.Models
         public string Grp
         {
             get { return _groupNumber; }
-            set { SetProperty(ref _groupNumber, value); }
+            set { if (SetProperty(ref _groupNumber, value)) RaisePropertyChanged(nameof(DisplayName)); }
         }
 
         int _intensity;
