@@ -173,7 +173,11 @@ namespace Veldafen.Models
         public bool IsExclusive
         {
             get => _isExclusive;
-            set => SetProperty(ref _isExclusive, value);
+            set
+            {
+                SetProperty(ref _isExclusive, value);
+                RaiseCalculatedPropertyChangeNotifications();
+            }
         }
 
         [JsonProperty("Days")]
@@ -452,12 +456,16 @@ namespace Veldafen.Models
         }
 
         /// <summary>
-        /// Assumes otherSchedule.DaysOnOrOff has at least as many entries as this one, because it
-        /// is indexed by this list's count. Extra entries in the other list are not compared.
-        /// Events are compared in order.
+        /// Day lists of different lengths are not equal; otherwise the days are compared entry by
+        /// entry. Events are compared in order.
         /// </summary>
         public bool IsEqualTo(VeldafenSchedule otherSchedule)
         {
+            if (DaysOnOrOff.Count != otherSchedule.DaysOnOrOff.Count)
+            {
+                return false;
+            }
+
             for (var i = 0; i < DaysOnOrOff.Count; i++)
             {
                 if (DaysOnOrOff[i] != otherSchedule.DaysOnOrOff[i])
