@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using Amazon;
@@ -32,9 +33,10 @@ namespace Stubs
             return endpoint.TrimEnd('/');
         }
 
-        /// <summary>Sends a signed POST and returns the reply body.</summary>
+        /// <summary>Sends a signed POST and returns the reply body; readHeaders, where given, sees the reply's headers.</summary>
         internal static async Task<string> PostAsync(Uri uri, string signingName, RegionEndpoint region, AWSCredentials credentials,
-            string body, string contentType, IDictionary<string, string> headers, CancellationToken cancellationToken)
+            string body, string contentType, IDictionary<string, string> headers, CancellationToken cancellationToken,
+            Action<HttpResponseHeaders> readHeaders = null)
         {
             var keys = credentials.GetCredentials();
             var signedAt = DateTime.UtcNow;
@@ -82,6 +84,7 @@ namespace Stubs
                 {
                     throw new AmazonServiceException(reply, null, response.StatusCode);
                 }
+                readHeaders?.Invoke(response.Headers);
                 return reply;
             });
         }

@@ -4,12 +4,14 @@
 //   headers: X-Amz-Invocation-Type: RequestResponse, Content-Type: application/json, and the
 //            Signature Version 4 headers for signing name "lambda" (see AwsHttp.cs)
 //   body:    InvokeRequest.Payload as it is (the function's JSON input)
-//   reply:   2xx with the function's JSON output as the body, which becomes InvokeResponse.Payload;
-//            any other status throws AmazonServiceException.
+//   reply:   2xx with the function's JSON output as the body, which becomes InvokeResponse.Payload,
+//            and for a function that failed the X-Amz-Function-Error header, which becomes
+//            InvokeResponse.FunctionError; any other status throws AmazonServiceException.
 // Endpoint: AWS_ENDPOINT_URL_LAMBDA, else AWS_ENDPOINT_URL, else https://lambda.<region>.amazonaws.com.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -60,9 +62,11 @@ namespace Amazon.Lambda
             {
                 ["X-Amz-Invocation-Type"] = (request.InvocationType ?? InvocationType.RequestResponse).Value
             };
+            string functionError = null;
             var reply = await AwsHttp.PostAsync(uri, "lambda", _region, _credentials, request.Payload ?? string.Empty,
-                "application/json", headers, cancellationToken);
-            return new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes(reply)) };
+                "application/json", headers, cancellationToken,
+                replyHeaders => functionError = replyHeaders.TryGetValues("X-Amz-Function-Error", out var values) ? values.First() : null);
+            return new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes(reply)), FunctionError = functionError };
         }
 
         public void Dispose()
@@ -87,5 +91,8 @@ namespace Amazon.Lambda.Model
     {
         /// <summary>The function's JSON output.</summary>
         public MemoryStream Payload { get; set; }
+
+        /// <summary>Set where the function failed ("Unhandled"): Payload then holds the error.</summary>
+        public string FunctionError { get; set; }
     }
 }

@@ -75,10 +75,15 @@ namespace Veldafen.Services.Aws.Lambdas
 
         private void HandleResponse()
         {
+            if (!string.IsNullOrEmpty(_response.FunctionError))
+            {
+                throw new ApplicationException($"Lambda function failed: {_response.FunctionError}");
+            }
+
             var streamReader = new StreamReader(_response.Payload);
             var responseToBeSavedByTheImplementingClass = DeserializeAndStoreResponse(streamReader.ReadToEnd());
 
-            // Only an explicit Succeeded == false throws; a null response or missing LambdaResult
+            // Past a function error, only an explicit Succeeded == false throws; a null response or missing LambdaResult
             // is treated as success.
             if (responseToBeSavedByTheImplementingClass?.LambdaResult?.Succeeded == false)
             {
