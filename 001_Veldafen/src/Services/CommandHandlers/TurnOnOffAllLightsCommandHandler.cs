@@ -35,7 +35,7 @@ namespace Veldafen.Services.CommandHandlers
             var unreachableControllers = new List<VeldafenController>();
 
             // Every stored group is set to 75 here, whether or not its controller is reachable.
-            SetAllGroupIntensitiesTo( 75 );
+            await SetAllGroupIntensitiesTo( 75 );
 
             // Runs before the loops below, so its outcome can change which controllers pass their
             // IsResponding check.
@@ -49,7 +49,7 @@ namespace Veldafen.Services.CommandHandlers
         {
             var unreachableControllers = new List<VeldafenController>();
 
-            SetAllGroupIntensitiesTo( 0 );
+            await SetAllGroupIntensitiesTo( 0 );
 
             await _controllerCommAndData.PingNonRespondingControllersAsync();
             await TurnOffLightsForRespondingControllers( unreachableControllers );
@@ -57,7 +57,7 @@ namespace Veldafen.Services.CommandHandlers
             AlertUserOfAnyErrorsAndTurnOffMasterPowerSwitch( unreachableControllers );
         }
 
-        private async void SetAllGroupIntensitiesTo( int intensity )
+        private async Task SetAllGroupIntensitiesTo( int intensity )
         {
             // A stack makes the purge run from the highest index down. Nulls at 1 and 3 are
             // removed as 3, then 1, so the lower index still points at the right slot.
