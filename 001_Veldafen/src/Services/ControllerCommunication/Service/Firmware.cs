@@ -35,8 +35,8 @@ namespace Veldafen.Services.ControllerCommunication.Service
 		{
 			var controllerFirmwareDict = new ConcurrentDictionary<VeldafenController, VeldafenFirmware>();
 
-			// The lambdas run concurrently and all add to unreachableControllers, so the caller's
-			// list is shared across tasks without a lock.
+			// The lambdas run concurrently and all add to unreachableControllers, so each add to the
+			// caller's list takes its lock.
 			await Task.WhenAll(controllers.Select(async controller =>
 			{
 				await GetDefinedFirmwareFromController(unreachableControllers, controller, controllerFirmwareDict);
@@ -49,7 +49,14 @@ namespace Veldafen.Services.ControllerCommunication.Service
 		{
 			try
 			{
+				var wasResponding = controller.IsResponding;
 				var firmware = await GetFirmwareVersionsForControllerAsync(controller);
+				if (wasResponding && !controller.IsResponding)
+				{
+					// The firmware read failed inside GetVersionsAsync, which flags the controller
+					// not responding instead of throwing.
+					lock (unreachableControllers) unreachableControllers.Add(controller);
+				}
 				if (firmware != null)
 				{
 					// TryAdd keeps the first entry, so a controller that appears twice in the bag
@@ -62,7 +69,7 @@ namespace Veldafen.Services.ControllerCommunication.Service
 				// The controller is marked not responding so that later calls skip it through
 				// IsARespondingVeldafenTwoController.
 				controller.IsResponding = false;
-				unreachableControllers.Add(controller);
+				lock (unreachableControllers) unreachableControllers.Add(controller);
 			}
 		}
 
