@@ -15,8 +15,7 @@ namespace Veldafen.Services.ControllerCommunication
 {
     /// <summary>
     /// Sends API commands to controllers, allowing at most one request in flight per IP address.
-    /// The busy flag is checked and then set in two separate steps, so two callers waking at the
-    /// same moment can both proceed.
+    /// The busy flag is checked and set in one atomic step, so only one caller can claim an address.
     /// </summary>
     public class VeldafenHttpUtilities : IVeldafenHttpUtilities
     {
@@ -67,11 +66,9 @@ namespace Veldafen.Services.ControllerCommunication
 
             // Polls every 100 ms until the address is free; there is no timeout, so it waits as
             // long as the current request takes.
-            while (IpAddressIsBusyDict[controller.IpAddress])
+            while (!IpAddressIsBusyDict.TryUpdate(controller.IpAddress, true, false))
                 // this is a really ugly way to lock until we know that the ip address is NOT busy, then we can send an API command to it using the lines just below
                 await Task.Delay(100);
-
-            IpAddressIsBusyDict[controller.IpAddress] = true;
 
             var stopwatch = new Stopwatch();
             stopwatch.Start();
