@@ -211,6 +211,7 @@ namespace Veldafen.Services.Data.Color
             {
                 //  delete older controllers with old data structures
                 await DeleteBadColors(masterColorList, controllerColorsKvp);
+                if (!controllerColorsKvp.Key.IsResponding) continue;
 
                 //  either add or edit colors that differ
                 foreach (var color in masterColorList)
