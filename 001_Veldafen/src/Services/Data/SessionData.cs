@@ -586,6 +586,8 @@ namespace Veldafen.Services.Data
         {
             var winningSchedule = await ResolveScheduleDifferencesOnControllersAsync(controllerScheduleDict);
 
+            if (winningSchedule == null) { return new VeldafenSchedule(); }
+
             // Colours are resolved after the vote so that the events of the winning schedule carry
             // their colour objects.
             winningSchedule = await AssignColorToScheduleEvents(winningSchedule);
