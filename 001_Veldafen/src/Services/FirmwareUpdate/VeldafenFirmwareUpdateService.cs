@@ -199,6 +199,11 @@ namespace Veldafen.Services.FirmwareUpdate
         public async Task SendFirmwareUpdatesToControllersAsync()
         {
             Dictionary<VeldafenController, List<S3Object>> firmwareFilesToUpdateByController = await GenerateControllersToBeUpdatedDictionary();
+            if (firmwareFilesToUpdateByController == null)
+            {
+                _eventAggregator.GetEvent<FirmwareUpdateCompletedEvent>().Publish(false);
+                return;
+            }
             await SendFirmwareUpdatesToControllersWithExistingDictAsync(firmwareFilesToUpdateByController);
         }
 
@@ -212,40 +217,47 @@ namespace Veldafen.Services.FirmwareUpdate
             }
 
             _firmwareUpdateStatusTracker.UpdateStatusToBe((int)FirmwareUpdateProgressStatusType.InProgress);
-            AllFacepackUpdatesSucceeded = true;
-            AllWifiUpdatesSucceeded = true;
-            AllChipsetUpdatesSucceeded = true;
-            AllChassisUpdatesSucceeded = true;
-
-            // Counts must be set before any controller task starts, because each task decrements
-            // them as it finishes.
-            CalculateNumberOfExpectedUpdatesPerType(controllersToBeUpdatedDict);
-
-            //Wait for all controllers to complete the update process
-            await Task.WhenAll(controllersToBeUpdatedDict.Keys.Select(async controller =>
+            bool updateSucceeded = false;
+            try
             {
-                // Facepack, Wi-Fi, chipset and chassis run in this fixed order on each controller.
-                // Each one waits for the controller to come back with the new version before the
-                // next is sent.
-                List<List<S3FirmwareFile>> groupedFileList = GroupFirmwareUpdateFilesForController(controllersToBeUpdatedDict, controller);
+                AllFacepackUpdatesSucceeded = true;
+                AllWifiUpdatesSucceeded = true;
+                AllChipsetUpdatesSucceeded = true;
+                AllChassisUpdatesSucceeded = true;
 
-                // Send all Facepack files from the AWS download
-                await UpdateFacepackFilesAsync(controller, groupedFileList[FACEPACK_LIST_INDEX]);
+                // Counts must be set before any controller task starts, because each task decrements
+                // them as it finishes.
+                CalculateNumberOfExpectedUpdatesPerType(controllersToBeUpdatedDict);
 
-                // Send all Wi-Fi controller files from the AWS download
-                await UpdateWifiFilesAsync(controller, groupedFileList[WIFI_LIST_INDEX]);
+                //Wait for all controllers to complete the update process
+                await Task.WhenAll(controllersToBeUpdatedDict.Keys.Select(async controller =>
+                {
+                    // Facepack, Wi-Fi, chipset and chassis run in this fixed order on each controller.
+                    // Each one waits for the controller to come back with the new version before the
+                    // next is sent.
+                    List<List<S3FirmwareFile>> groupedFileList = GroupFirmwareUpdateFilesForController(controllersToBeUpdatedDict, controller);
 
-                // Send all Wi-Fi chip files from the AWS download
-                await UpdateWifiChipFilesAsync(controller, groupedFileList[CHIPSET_LIST_INDEX]);
+                    // Send all Facepack files from the AWS download
+                    await UpdateFacepackFilesAsync(controller, groupedFileList[FACEPACK_LIST_INDEX]);
 
-                // Send all Chassis files from the AWS download
-                await UpdateChassisFilesAsync(controller, groupedFileList[CHASSIS_LIST_INDEX]);
-            }));
+                    // Send all Wi-Fi controller files from the AWS download
+                    await UpdateWifiFilesAsync(controller, groupedFileList[WIFI_LIST_INDEX]);
 
-            // A single failure of any type on any controller makes the overall result false.
-            bool updateSucceeded = AllFacepackUpdatesSucceeded && AllWifiUpdatesSucceeded && AllChipsetUpdatesSucceeded && AllChassisUpdatesSucceeded;
-            _eventAggregator.GetEvent<FirmwareUpdateCompletedEvent>().Publish(updateSucceeded);
-            _firmwareUpdateStatusTracker.UpdateStatusToBe((int)FirmwareUpdateProgressStatusType.Stopped);
+                    // Send all Wi-Fi chip files from the AWS download
+                    await UpdateWifiChipFilesAsync(controller, groupedFileList[CHIPSET_LIST_INDEX]);
+
+                    // Send all Chassis files from the AWS download
+                    await UpdateChassisFilesAsync(controller, groupedFileList[CHASSIS_LIST_INDEX]);
+                }));
+
+                // A single failure of any type on any controller makes the overall result false.
+                updateSucceeded = AllFacepackUpdatesSucceeded && AllWifiUpdatesSucceeded && AllChipsetUpdatesSucceeded && AllChassisUpdatesSucceeded;
+            }
+            finally
+            {
+                _eventAggregator.GetEvent<FirmwareUpdateCompletedEvent>().Publish(updateSucceeded);
+                _firmwareUpdateStatusTracker.UpdateStatusToBe((int)FirmwareUpdateProgressStatusType.Stopped);
+            }
         }
 
         /// <summary>
