@@ -62,12 +62,12 @@ namespace Veldafen.Services.Strategies.ControllerLoadingStrategies
                         // only set to false here and is never set back to true.
                         if (string.IsNullOrWhiteSpace(controllerName))
                         {
-                            nonResponsiveControllers.Add(controller);
+                            lock (nonResponsiveControllers) nonResponsiveControllers.Add(controller);
                             controller.IsResponding = false;
                         }
                         else
                         {
-                            responsiveControllers.Add(controller);
+                            lock (responsiveControllers) responsiveControllers.Add(controller);
                             // Each subclass decides whether to keep the name the controller
                             // reports.
                             HandleControllerName(controller, controllerName);
