@@ -349,24 +349,22 @@ namespace Veldafen.ViewModels
                 return;
             }
 
-            // Runs on a worker thread. If several rectangles contain the touch point, each match
+            // Runs on the calling thread. If several rectangles contain the touch point, each match
             // is applied in turn, and the last one seen decides the final color.
-            await Task.Run(async () => {
-                var colors = RectVeldafenColorDict.Where(kvp => kvp.Key.Contains(eventArgs.PointTouched.Value.X, eventArgs.PointTouched.Value.Y));
+            var colors = RectVeldafenColorDict.Where(kvp => kvp.Key.Contains(eventArgs.PointTouched.Value.X, eventArgs.PointTouched.Value.Y));
 
-                foreach (var kvp in colors)
+            foreach (var kvp in colors)
+            {
+                SelectedColor.HueInt = kvp.Value.HueInt;
+                SelectedColor.SaturationInt = kvp.Value.SaturationInt;
+
+                // Lights the test group only when the finger is released, not on every move,
+                // so dragging does not flood the controllers with commands.
+                if (TestGroupIsOn && eventArgs.TouchType == Views.Effects.TouchActionType.Released)
                 {
-                    SelectedColor.HueInt = kvp.Value.HueInt;
-                    SelectedColor.SaturationInt = kvp.Value.SaturationInt;
-
-                    // Lights the test group only when the finger is released, not on every move,
-                    // so dragging does not flood the controllers with commands.
-                    if (TestGroupIsOn && eventArgs.TouchType == Views.Effects.TouchActionType.Released)
-                    {
-                        await UpdateColorAndIlluminateTestGroup(SelectedColor, SelectedGroup);
-                    }
+                    await UpdateColorAndIlluminateTestGroup(SelectedColor, SelectedGroup);
                 }
-            });
+            }
         }
 
         public override async void OnNavigatedFrom(INavigationParameters parameters)
@@ -477,6 +475,7 @@ namespace Veldafen.ViewModels
 
         internal async Task ResetOriginalGroupAsync()
         {
+            var groupToReset = OriginalGroup;
             try
             {
                 if (TestGroupIsOn)
@@ -485,7 +484,7 @@ namespace Veldafen.ViewModels
                     // SelectedGroup, which at this point in the setter is still the old group.
                     await _sessionData.ClearTestGroupWithColorAsync(SelectedGroup);
                 }
-                await _sessionData.EditGroupOnAllControllers(OriginalGroup);
+                await _sessionData.EditGroupOnAllControllers(groupToReset);
             }
             catch (Exception)
             {
