@@ -116,6 +116,7 @@ namespace Veldafen.ViewModels
             NavToColorDetailsCommand = new DelegateCommand<VeldafenColor>(NavToColorDetails);
             NewNavToNewColorDetailsCommand = new DelegateCommand<VeldafenColor>(NewNavToNewColorDetails);
             PullToRefreshCommand = new DelegateCommand(PullToRefresh);
+            _colorsList.CollectionChanged += HandleNotifyCollectionChangedEventHandler;
             
         }
 
