@@ -189,7 +189,14 @@ namespace Veldafen.ViewModels.Controller.ControllerPage
 
         private async void OnPullToRefresh()
         {
-            await StartDiscovery();
+            try
+            {
+                await StartDiscovery();
+            }
+            catch (Exception e)
+            {
+                await _errorHandler.TrackAndShowPopUpFor(e);
+            }
         }
 
         private async void OnControllerTapped(VeldafenController tappedController)
