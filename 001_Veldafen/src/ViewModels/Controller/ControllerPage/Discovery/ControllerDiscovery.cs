@@ -32,17 +32,23 @@ namespace Veldafen.ViewModels.Controller.ControllerPage.Discovery
         }
 
         /// <summary>
-        /// The active flag is only cleared on success; if discovery or the analytics publish
-        /// throws, the page is left showing discovery as active.
+        /// The active flag is cleared whether discovery and the analytics publish succeed or
+        /// throw, so the page does not keep showing discovery as active.
         /// </summary>
         public async Task StartDiscovery()
         {
             SetControllerPageIsDiscoveryActiveTo(true);
-            await _sessionData.DiscoverAndPopulateControllersFoundAsync();
-            // Analytics publishing runs after discovery so it reports the sync status of the
-            // freshly found controllers.
-            await _publishControllersSyncedStatusToAnalytics.Execute();
-            SetControllerPageIsDiscoveryActiveTo(false);
+            try
+            {
+                await _sessionData.DiscoverAndPopulateControllersFoundAsync();
+                // Analytics publishing runs after discovery so it reports the sync status of the
+                // freshly found controllers.
+                await _publishControllersSyncedStatusToAnalytics.Execute();
+            }
+            finally
+            {
+                SetControllerPageIsDiscoveryActiveTo(false);
+            }
             // The list is published after the active flag is cleared, so the page receives the new
             // controllers once discovery has ended.
             RefreshControllerList();
