@@ -88,6 +88,28 @@ namespace Veldafen.Tests
         }
 
         [Fact]
+        public void ClassicCalendarWarnsOfAnExclusiveProgramOverlappingOneThatRunsIntoTheNewYear()
+        {
+            using var app = Start(newDashboard: false);
+            const string daysAndEvent = "\"Days\":[1,1,1,1,1,1,1],\"Schedule\":[{\"Type\":1,\"TimeOrOffset\":\"18:00\",\"GroupOrTheme\":0,\"Number\":1,\"Color\":1,\"Intensity\":80}]}";
+            app.Controllers[0].Answer("SetSchedule", "{\"Program\":0,\"StartDate\":\"12/20\",\"EndDate\":\"01/06\",\"Exclusive\":1," + daysAndEvent);
+            app.Controllers[0].Answer("SetSchedule", "{\"Program\":1,\"StartDate\":\"02/01\",\"EndDate\":\"02/10\",\"Exclusive\":0," + daysAndEvent);
+            MainThread.RunAsync(() => app.Resolve<ISessionData>().GetScheduleListOrchestratorAsync()).Wait();
+
+            string shown = app.Run(@"tap Schedules
+                tap 1st editScheduleButton
+                tap ic_calendar
+                tap 2nd icon
+                pick Start Date Jan
+                pick Start Date 2
+                pick End Date Jan
+                pick End Date 10
+                tap unchecked
+                tap Done");
+            Assert.Contains("-- alert: Overlapping Exclusive Programs --", shown);
+        }
+
+        [Fact]
         public void NewPagesCheckTheOffsetThenSaveAThemeEventThatReopensAsSaved()
         {
             using var app = Start(newDashboard: true, withoutThemeA: true);

@@ -288,6 +288,14 @@ namespace Veldafen.ViewModels
             // This flow does not read the checkbox image. Exclusivity was already set on the
             // schedule by ToggleSpecialEvent.
             UpdateScheduleDates();
+            if (Schedules == null || !Schedules.Any())
+            {
+                Schedules = _sessionData.ControllerSchedules;
+                if (Schedules == null || !Schedules.Any())
+                {
+                    Schedules = await _sessionData.GetScheduleListOrchestratorAsync();
+                }
+            }
             await AlertUserIfSchedulesOverlap();
             await UpdateScheduleWithChanges();
             CloseEditCalendarDialog();
@@ -345,10 +353,19 @@ namespace Veldafen.ViewModels
                             .Where(schedule => schedule.ScheduleIndex != scheduleToCompare.ScheduleIndex &&
                             schedule.EndDateAsDateTime != null &&
                             schedule.StartDateAsDateTime != null)
-                            .Where(schedule => scheduleToCompare.StartDateAsDateTime < schedule.EndDateAsDateTime &&
-                            schedule.StartDateAsDateTime < scheduleToCompare.EndDateAsDateTime));
+                            .Where(schedule => RangesOverlap(scheduleToCompare.StartDateAsDateTime, scheduleToCompare.EndDateAsDateTime,
+                                                             schedule.StartDateAsDateTime, schedule.EndDateAsDateTime) ||
+                            RangesOverlap(scheduleToCompare.StartDateAsDateTime?.AddYears(1), scheduleToCompare.EndDateAsDateTime?.AddYears(1),
+                                          schedule.StartDateAsDateTime, schedule.EndDateAsDateTime) ||
+                            RangesOverlap(scheduleToCompare.StartDateAsDateTime, scheduleToCompare.EndDateAsDateTime,
+                                          schedule.StartDateAsDateTime?.AddYears(1), schedule.EndDateAsDateTime?.AddYears(1))));
 
             return overlappingSchedules;
+        }
+
+        private static bool RangesOverlap(DateTime? startA, DateTime? endA, DateTime? startB, DateTime? endB)
+        {
+            return startA < endB && startB < endA;
         }
 
         internal async void OnListViewItemTapped()
@@ -551,6 +568,7 @@ namespace Veldafen.ViewModels
             // Only programs that have at least one schedule event are listed.
             var schedulesToDisplay = cachedSchedules.Where(s => s.ScheduleEvents != null && s.ScheduleEvents.Count > 0);
             Schedules = new ObservableCollection<VeldafenSchedule>(schedulesToDisplay);
+            if (Schedules.Count == 0) return;
             SelectedSchedule = Schedules[0];
             InitializeMonthAndDayPickers();
         }
