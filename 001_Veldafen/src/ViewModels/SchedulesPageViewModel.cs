@@ -77,7 +77,7 @@ namespace Veldafen.ViewModels
 
         #region public methods
 
-        async void PopulateScheduleListUsingCache()
+        async Task PopulateScheduleListUsingCache()
         {
             // Prefills the scheduleList with cached data to improve the users experience instead of waiting
             // for sequential requests to be fulfilled across multiple controllers/schedules.
@@ -116,9 +116,9 @@ namespace Veldafen.ViewModels
             // current items instead of appending duplicates.
             if (ScheduleList.Count == 0)
             {
-                // This call is not awaited, so the help-text check below runs on the list as it
-                // stands before the cache loop adds anything.
-                PopulateScheduleListUsingCache();
+                // This call is awaited, so the help-text check below runs on the list after the
+                // cache loop has added its items.
+                await PopulateScheduleListUsingCache();
             }
 
             // No schedules found?  Display help text.
