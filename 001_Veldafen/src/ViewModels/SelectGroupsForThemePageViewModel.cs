@@ -122,6 +122,7 @@ namespace Veldafen.ViewModels
 
             ThemeLetterCollection.Clear();
             AvailableGroups = null;
+            GroupsToAdd.Clear();
 
             if (parameters.ContainsKey("theme"))
             {
@@ -296,15 +297,16 @@ namespace Veldafen.ViewModels
         private void BackButtonTapped() => SaveGroupsForTheme();
 
         /// <summary>
-        /// Every available group is named after the filter at load, so this selects all of them and
-        /// fills GroupsToAdd on entry. This happens without the limit check in
-        /// ToggleGroupSelection.
+        /// Every available group is named after the filter at load, so this selects them in order and
+        /// fills GroupsToAdd on entry. It stops once the limit used in
+        /// ToggleGroupSelection is reached.
         /// </summary>
         private void PreSelectNamedGroups()
         {
             foreach (var groupInAvailableGroups in AvailableGroups)
             {
                 if (string.IsNullOrEmpty(groupInAvailableGroups.Name)) continue;
+                if (Theme?.GroupsInTheme is not null && GetNumberOfGroupsInThemePlusSelected() >= VeldafenConstants.MaxNumberOfGroupsInTheme) break;
                 {
                     groupInAvailableGroups.IsSelected = true;
                     GroupsToAdd.Add(groupInAvailableGroups);
