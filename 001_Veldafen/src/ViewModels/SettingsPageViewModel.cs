@@ -263,11 +263,11 @@ namespace Veldafen.ViewModels
                 }
 
                 // Turning the new dashboard on or off needs cloud access. When it is off, the
-                // switch is reset to false, the setting is not saved, and no navigation happens.
+                // switch is reset to the stored value, the setting is not saved, and no navigation happens.
                 if (_appSettings.IsCloudAccessEnabled() == false)
                 {
                     await _pageDialogService.DisplayAlertAsync(AppResources.SettingsPage_CloudSupportRequired_Title, AppResources.SettingsPage_CloudSupportRequired_Body, AppStrings.OK_BUTTON_TEXT);
-                    IsNewVeldafenDashboardEnabled = false;
+                    IsNewVeldafenDashboardEnabled = _appSettings.IsNewDashboardEnabled();
                     return;
                 }
 
@@ -444,20 +444,27 @@ namespace Veldafen.ViewModels
         /// </summary>
         private async Task ToggleCloudAccess(bool shouldBeEnabled)
         {
-            if (_appSettings.IsCloudAccessEnabled() == shouldBeEnabled)
+            try
             {
-                return;
-            }
+                if (_appSettings.IsCloudAccessEnabled() == shouldBeEnabled)
+                {
+                    return;
+                }
 
-            if (shouldBeEnabled)
-            {
-                await BasicNavigateTo(GetLoginPageName(), NavigationService);
-            }
-            else
-            {
-                await _awsLogoutOrchestrator.LogoutAsync();
+                if (shouldBeEnabled)
+                {
+                    await BasicNavigateTo(GetLoginPageName(), NavigationService);
+                }
+                else
+                {
+                    await _awsLogoutOrchestrator.LogoutAsync();
 
-                await BasicNavigateTo("MainPage", NavigationService);
+                    await BasicNavigateTo("MainPage", NavigationService);
+                }
+            }
+            catch (Exception ex)
+            {
+                await _errorHandler.TrackAndShowPopUpFor(ex);
             }
         }
 
