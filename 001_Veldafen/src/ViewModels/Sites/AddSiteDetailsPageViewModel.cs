@@ -64,7 +64,7 @@ namespace Veldafen.ViewModels.Sites
             _appSettings = appSettings;
 
             // Prism raises CanExecuteChanged on this command whenever IsBusy changes.
-            ContinueSiteButtonTappedCommand = new DelegateCommand(OnCreateSiteButtonTapped)
+            ContinueSiteButtonTappedCommand = new DelegateCommand(OnCreateSiteButtonTapped, () => !IsBusy)
                                                     .ObservesProperty(() => IsBusy);
 
             BackButtonTappedCommand = new DelegateCommand(OnBackButtonTapped);
