@@ -225,6 +225,13 @@ namespace Veldafen.Tests
             OpenSitesList(app);
 
             Assert.Contains("[button: Share] (disabled)", Run(app, "tap 2nd icon\ntap icon\ntype name@example.com bob@example"));
+
+            // A share the cloud refuses (the site was taken off this user elsewhere) is not reported as sent.
+            cabin.Members.Clear();
+            Assert.DoesNotContain("Successfully Added!", Run(app, "type name@example.com bob@example.com\ntap Share"));
+            Assert.Empty(_cloud.State.Invitations);
+            cabin.Members.Add(Email);
+
             Until(app, "Successfully Added!", "type name@example.com bob@example.com\ntap Share");
             Assert.Contains(_cloud.State.Invitations, i => i.SiteGuid == cabin.Guid && i.InviteeEmail == "bob@example.com" && i.InviterEmail == Email);
         }

@@ -87,6 +87,7 @@ namespace Veldafen.ViewModels.Sites
         private async void OnShareButtonTapped()
         {
             IsBusy = true;
+            var shared = false;
             try
             {
                 // Sharing errors are sent to analytics and not rethrown, so the finally block runs
@@ -94,6 +95,7 @@ namespace Veldafen.ViewModels.Sites
                 try
                 {
                     await _siteSharer.Execute(UserEmail);
+                    shared = true;
                     
                 }
                 catch (Exception e)
@@ -105,8 +107,11 @@ namespace Veldafen.ViewModels.Sites
             {
                 // The popup is awaited before navigating, and IsBusy is cleared only after the
                 // navigation completes.
-                await ShowSiteSharedPopUp();
-                await Utilities.BasicNavigateTo("SitesPage", NavigationService);
+                if (shared)
+                {
+                    await ShowSiteSharedPopUp();
+                    await Utilities.BasicNavigateTo("SitesPage", NavigationService);
+                }
                 IsBusy = false;
                 // Cleared so the next visit starts with an empty address.
                 UserEmail = "";
@@ -116,6 +121,7 @@ namespace Veldafen.ViewModels.Sites
         private async void OnNewShareButtonTapped()
         {
             IsBusy = true;
+            var shared = false;
             try
             {
                 try
@@ -125,6 +131,7 @@ namespace Veldafen.ViewModels.Sites
                         await _siteSharer.Execute(UserEmail, SiteToShare);
                     else
                         await _siteSharer.Execute(UserEmail);
+                    shared = true;
                 }
                 catch (Exception e)
                 {
@@ -133,7 +140,8 @@ namespace Veldafen.ViewModels.Sites
             }
             finally
             {
-                await Utilities.BasicNavigateTo("SiteSharedVerifiedPage", NavigationService);
+                if (shared)
+                    await Utilities.BasicNavigateTo("SiteSharedVerifiedPage", NavigationService);
                 IsBusy = false;
                 UserEmail = "";
             }
