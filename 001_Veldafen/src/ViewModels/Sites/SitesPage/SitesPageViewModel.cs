@@ -218,6 +218,7 @@ namespace Veldafen.ViewModels.Sites.SitesPage {
         private void SelectSite(SiteViewModel siteWithCheckboxToggled) {
             _selectedSite = siteWithCheckboxToggled;
             RaisePropertyChanged("SelectedSite");
+            RaisePropertyChanged("IsASiteSelected");
         }
 
         private void EnsureNoSiteIsSelected(SiteViewModel siteWithCheckboxToggled) {
