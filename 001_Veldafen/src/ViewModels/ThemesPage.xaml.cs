@@ -356,9 +356,8 @@ namespace Veldafen.ViewModels
                 // on; the match is by reference.
                 foreach (var themeVm in ThemeVmList)
                     themeVm.LastThemeTurnedOn = themeVm.Theme == themeToTurnOn;
-                // Flips IsThemeOn instead of setting it true, so a second turn-on of the same
-                // theme toggles the flag back.
-                themeToTurnOn.IsThemeOn = !themeToTurnOn.IsThemeOn;
+                // Sets IsThemeOn true, so a second turn-on of the same theme keeps it on.
+                themeToTurnOn.IsThemeOn = true;
             }
             catch (Exception e)
             {
@@ -541,13 +540,14 @@ namespace Veldafen.ViewModels
             }
             catch (Exception ex)
             {
+                ShouldShowModalBusyView = false;
                 await _errorHandler.TrackAndShowPopUpFor(ex);
             }
         }
 
         /// <summary>
-        /// Throws on a null theme or a bad list; the caller shows the error. The overlay is not
-        /// cleared when an exception escapes.
+        /// Throws on a null theme or a bad list; the caller shows the error and clears the overlay
+        /// when an exception escapes.
         /// </summary>
         async Task CopyThemeAsync(VeldafenTheme themeToCopy)
         {
@@ -593,6 +593,7 @@ namespace Veldafen.ViewModels
             }
             catch (Exception ex)
             {
+                ShouldShowModalBusyView = false;
                 await _errorHandler.TrackAndShowPopUpFor(ex);
             }
         }
@@ -734,12 +735,12 @@ namespace Veldafen.ViewModels
                 ThemeVmList?.Clear();
                 await _sessionData.GetSyncedThemeListFromControllersAsync();
                 await PopulateThemesList();
-                // IsBusy is cleared only on success; after an exception it keeps its current
-                // value.
+                // IsBusy is cleared on success here, and in the catch after an exception.
                 IsBusy = false;
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 await _errorHandler.TrackAndShowPopUpFor(ex);
             }
         }
@@ -817,48 +818,56 @@ namespace Veldafen.ViewModels
         /// </summary>
         public async void NavigateToSchedulePageIfAppropriate()
         {
-            var isSetupWizardInProgress = await _setupWizard.CreateScheduleIfAppropriate();
-            if (isSetupWizardInProgress)
+            try
             {
-                ShouldShowModalBusyView = true;
-                var schedule = await _sessionData.GetScheduleListOrchestratorAsync();
-                if (schedule != null)
+                var isSetupWizardInProgress = await _setupWizard.CreateScheduleIfAppropriate();
+                if (isSetupWizardInProgress)
                 {
-                    VeldafenSchedule firstProgramWithNoEvents = null;
-                    // Controllers are queried one schedule at a time and the loop stops at the
-                    // first with no events, so later schedules are not fetched.
-                    foreach (var program in schedule)
+                    ShouldShowModalBusyView = true;
+                    var schedule = await _sessionData.GetScheduleListOrchestratorAsync();
+                    if (schedule != null)
                     {
-                        var programTimeline = await _sessionData.GetScheduleFromAllControllersAsync(program.ScheduleIndex);
-
-                        if (programTimeline.ScheduleEvents.Count == 0)
+                        VeldafenSchedule firstProgramWithNoEvents = null;
+                        // Controllers are queried one schedule at a time and the loop stops at the
+                        // first with no events, so later schedules are not fetched.
+                        foreach (var program in schedule)
                         {
-                            firstProgramWithNoEvents = program;
-                            break;
+                            var programTimeline = await _sessionData.GetScheduleFromAllControllersAsync(program.ScheduleIndex);
+
+                            if (programTimeline.ScheduleEvents.Count == 0)
+                            {
+                                firstProgramWithNoEvents = program;
+                                break;
+                            }
+                        }
+
+
+                        ShouldShowModalBusyView = false;
+                        if (firstProgramWithNoEvents != null)
+                        {
+                            //Navigate to Program with no events
+                            var navParams = new NavigationParameters();
+                            navParams.Add("schedule", firstProgramWithNoEvents);
+                            await Utilities.TestableNavigateAsyncByString(NavigationService, "NewScheduleDetailsPage", navParams, false);
+
+                        }
+                        else
+                        {
+                            // When every schedule already has events, the wizard is turned off so the
+                            // check does not repeat on the next appearance.
+                            _setupWizard.Deactivate();
+                            await _pageDialogService.DisplayAlertAsync("No Programs Available", "All Programs Already Have Events", "OK");
                         }
                     }
 
-
+                    // Clears the overlay again for the path where the schedule list is null.
                     ShouldShowModalBusyView = false;
-                    if (firstProgramWithNoEvents != null)
-                    {
-                        //Navigate to Program with no events
-                        var navParams = new NavigationParameters();
-                        navParams.Add("schedule", firstProgramWithNoEvents);
-                        await Utilities.TestableNavigateAsyncByString(NavigationService, "NewScheduleDetailsPage", navParams, false);
-
-                    }
-                    else
-                    {
-                        // When every schedule already has events, the wizard is turned off so the
-                        // check does not repeat on the next appearance.
-                        _setupWizard.Deactivate();
-                        await _pageDialogService.DisplayAlertAsync("No Programs Available", "All Programs Already Have Events", "OK");
-                    }
                 }
-
-                // Clears the overlay again for the path where the schedule list is null.
+            }
+            catch (Exception ex)
+            {
                 ShouldShowModalBusyView = false;
+                await _errorHandler.TrackAndShowPopUpFor(ex);
             }
         }
     }
