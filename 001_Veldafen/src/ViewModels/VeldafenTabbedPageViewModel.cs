@@ -62,6 +62,7 @@ namespace Veldafen.ViewModels
             try
             {
                 await CheckWiFiSignal();
+                await AlertUserOfControllersWithLowWiFi();
             }
             catch (Exception ex)
             {
