@@ -221,7 +221,7 @@ namespace Veldafen.Views
                                     defaultValue: null,
                                     propertyChanged: OnPropertyChanged);
 
-        private static IListViewWrapper _groupListViewWrapper;
+        private IListViewWrapper _groupListViewWrapper;
         public GroupsListView()
         {
             // Must run before the next two lines, because it creates the GroupListView field they
@@ -470,7 +470,8 @@ namespace Veldafen.Views
             // If the items are not bound yet, or the value is cleared to null, nothing happens. A
             // value set before the items arrive is not applied later; GroupToScrollTo has to
             // change again once ItemsSource is filled.
-            if (_groupListViewWrapper.ItemsSource is null || newValue is null)
+            var listViewWrapper = ((GroupsListView)bindable)._groupListViewWrapper;
+            if (listViewWrapper.ItemsSource is null || newValue is null)
             {
                 return;
             }
@@ -478,7 +479,7 @@ namespace Veldafen.Views
             // Matches on GroupNumber, not on the display name, with exact case-sensitive string
             // equality. The first matching group wins if numbers repeat. Cast throws if
             // ItemsSource holds anything that is not a VeldafenGroup.
-            var selectedGroup = _groupListViewWrapper.ItemsSource.Cast<VeldafenGroup>().FirstOrDefault(group => group.GroupNumber == (string)newValue);
+            var selectedGroup = listViewWrapper.ItemsSource.Cast<VeldafenGroup>().FirstOrDefault(group => group.GroupNumber == (string)newValue);
             // An unknown group number leaves the scroll position as it is and raises no error.
             if (selectedGroup is null)
             {
@@ -487,7 +488,7 @@ namespace Veldafen.Views
 
             // Centres the group in the list with animation rather than pinning it to the top or
             // bottom edge.
-            _groupListViewWrapper.ScrollTo(selectedGroup, ScrollToPosition.Center, animated: true);
+            listViewWrapper.ScrollTo(selectedGroup, ScrollToPosition.Center, animated: true);
         }
 
     }
