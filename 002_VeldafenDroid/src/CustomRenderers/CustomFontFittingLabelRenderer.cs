@@ -18,7 +18,8 @@ namespace Veldafen.Droid.CustomRenderers
 
 			// Uniform autosizing scales the text to fit the label using the platform's default
 			// size range.
-			Control.SetAutoSizeTextTypeWithDefaults(AutoSizeTextType.Uniform);
+			if (Control != null && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
+				Control.SetAutoSizeTextTypeWithDefaults(AutoSizeTextType.Uniform);
 		}
 	}
 }
