@@ -11,25 +11,31 @@ namespace Veldafen.Droid.CustomRenderers
 {
 	public class TouchUpDownButtonRenderer : ButtonRenderer
 	{
+		private TouchUpDownButton nativeButton;
+		private bool touchHooked;
+
 		protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Button> e)
 		{
 			base.OnElementChanged(e);
 
-			TouchUpDownButton nativeButton = e.NewElement as TouchUpDownButton;
+			nativeButton = e.NewElement as TouchUpDownButton;
 
 			var view = this.Control;
-			// Down calls OnPressed and Up calls OnReleased. Other actions are ignored.
+			if (view == null || touchHooked)
+				return;
+			touchHooked = true;
+			// Down calls OnPressed and Up or Cancel calls OnReleased. Other actions are ignored.
 			view.Touch += (object sender, Android.Views.View.TouchEventArgs args) =>
 			{
 				if (args.Event.Action == MotionEventActions.Down)
 				{
-					nativeButton.OnPressed();
+					nativeButton?.OnPressed();
 					return;
 				}
 
-				if (args.Event.Action == MotionEventActions.Up)
+				if (args.Event.Action == MotionEventActions.Up || args.Event.Action == MotionEventActions.Cancel)
 				{
-					nativeButton.OnReleased();
+					nativeButton?.OnReleased();
 				}
 			};
 		}
