@@ -1,6 +1,6 @@
 // Stand-in for a lighting controller: keeps groups, colours, themes, schedules, firmware versions
-// and assigned lights in memory and answers the app's commands from them (the command set of
-// shared/PROTOCOL.md, read from the app's ControllerCommunication services). Answer() serves the
+// and assigned lights in memory and answers the app's commands from them (the command set read
+// from the app's ControllerCommunication services). Answer() serves the
 // HTTP listener and the cloud stand-in's relay alike; Start() also answers mDNS on loopback.
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Veldafen.Tests
 {
-    /// <summary>Job 12: assign lights with the light-assignment module (LAM).</summary>
+    /// <summary>Assign lights with the light-assignment module (LAM).</summary>
     public class AssignLightsTests
     {
         private const int Serial = 424242;

@@ -13,7 +13,7 @@ using static Veldafen.Tests.AppHarness;
 namespace Veldafen.Tests
 {
     /// <summary>
-    /// Job 16: with cloud access on, the dashboard runs the site's controller through the cloud
+    /// With cloud access on, the dashboard runs the site's controller through the cloud
     /// (MQTT over WebSocket to the broker of the cloud stand-in in this process, TLS on
     /// 127.0.0.1:443: stubs/Cloud/setup.sh must have run).
     /// </summary>

@@ -16,7 +16,7 @@ using static Veldafen.Tests.AppHarness;
 
 namespace Veldafen.Tests
 {
-    /// <summary>Job 8: colours, on the classic pages (Colors tab) and the new ones (a group's colour).</summary>
+    /// <summary>Colours, on the classic pages (Colors tab) and the new ones (a group's colour).</summary>
     public class ColorJobsTests
     {
         /// <summary>

@@ -17,7 +17,7 @@ using Xunit;
 namespace Veldafen.Tests
 {
     /// <summary>
-    /// Job 11: the firmware update at the start, against the cloud stand-in's bucket on 127.0.0.1:443
+    /// The firmware update at the start, against the cloud stand-in's bucket on 127.0.0.1:443
     /// (AWS_ENDPOINT_URL_S3; the controllers fetch at the bucket's host name) holding the files of
     /// stubs/Cloud/firmware, of the stand-in controller's own versions (FpApp 10.03, WiFiApp 02.10,
     /// WiFiChip 1.2.29, Chassis 01.07, ...).

@@ -13,7 +13,7 @@ using Xunit;
 namespace Veldafen.Tests
 {
     /// <summary>
-    /// Job 7: groups on the classic pages and on the new dashboard, run from the phone against two
+    /// Groups on the classic pages and on the new dashboard, run from the phone against two
     /// controllers; every change must reach both.
     /// </summary>
     public class GroupJobsTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Veldafen.Tests
 {
     /// <summary>
-    /// Job 6: the master power switch in the nav bar and the power-button option in Settings,
+    /// The master power switch in the nav bar and the power-button option in Settings,
     /// kept per site, run from the phone against two controllers.
     /// </summary>
     public class PowerJobsTests

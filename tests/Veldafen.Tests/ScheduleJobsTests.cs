@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Veldafen.Tests
 {
-    /// <summary>Job 10: schedules on the classic and the new pages, and the schedule JSON they rest on.</summary>
+    /// <summary>Schedules on the classic and the new pages, and the schedule JSON they rest on.</summary>
     public class ScheduleJobsTests
     {
         /// <summary>

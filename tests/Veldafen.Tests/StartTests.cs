@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Veldafen.Tests
 {
-    /// <summary>Job 1: the start page, classic or the new dashboard.</summary>
+    /// <summary>The start page, classic or the new dashboard.</summary>
     public class StartTests
     {
         private static Page ShownPage()

@@ -12,7 +12,7 @@ using static Veldafen.Tests.ColorJobsTests;
 
 namespace Veldafen.Tests
 {
-    /// <summary>Job 9: themes, on the classic pages (Themes tab) and the new ones.</summary>
+    /// <summary>Themes, on the classic pages (Themes tab) and the new ones.</summary>
     public class ThemeJobsTests
     {
         private static ThemeState Theme(AppHarness app, string name) => app.Controllers[0].Themes.SingleOrDefault(t => t.Name == name);
