@@ -908,11 +908,11 @@ namespace Veldafen.ViewModels
             // if removing one of the groups from the theme
             if (groupToRemove != null)
             {
-                VeldafenGroup productToRemove =
+                VeldafenGroup groupToRemoveFromTheme =
                     Theme.GroupsInTheme.FirstOrDefault(group => group.GroupNumberInt == groupToRemove.GroupNumberInt);
-                if (productToRemove != null)
+                if (groupToRemoveFromTheme != null)
                 {
-                    Theme.GroupsInTheme.Remove(productToRemove);
+                    Theme.GroupsInTheme.Remove(groupToRemoveFromTheme);
                 }
             }
 

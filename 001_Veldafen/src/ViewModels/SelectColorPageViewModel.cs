@@ -417,10 +417,10 @@ namespace Veldafen.ViewModels
 
             // Colors match by ColorIdInt, because the list holds objects separate from those
             // passed in; with no match the selection is left as it was.
-            var lc = ColorList.FirstOrDefault(c => c.ColorIdInt == selectedColor.ColorIdInt);
-            if (lc != null)
+            var matchingColor = ColorList.FirstOrDefault(c => c.ColorIdInt == selectedColor.ColorIdInt);
+            if (matchingColor != null)
             {
-                SelectedColor = lc;
+                SelectedColor = matchingColor;
             }
         }
 

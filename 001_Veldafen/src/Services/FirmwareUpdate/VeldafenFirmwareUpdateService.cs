@@ -335,29 +335,29 @@ namespace Veldafen.Services.FirmwareUpdate
 
             VeldafenFirmware firmware = new VeldafenFirmware();
 
-            S3FirmwareFile firmwareFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2bl", StringComparison.OrdinalIgnoreCase));
-            S3FirmwareFile firmwareFil2 = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2fp", StringComparison.OrdinalIgnoreCase));
-            S3FirmwareFile firmwareFile3 = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2wb", StringComparison.OrdinalIgnoreCase));
-            S3FirmwareFile firmwareFile4 = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2wa", StringComparison.OrdinalIgnoreCase));
-            S3FirmwareFile firmwareFile5 = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.EndsWith(".bin", StringComparison.OrdinalIgnoreCase));
-            S3FirmwareFile firmwareFile6 = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2ch", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile fpBootFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2bl", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile fpAppFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2fp", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile wifiBootFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2wb", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile wifiAppFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2wa", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile wifiChipFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.EndsWith(".bin", StringComparison.OrdinalIgnoreCase));
+            S3FirmwareFile chassisFile = s3ObjectsToParse.FirstOrDefault(s3O => s3O.FileName.StartsWith("l2ch", StringComparison.OrdinalIgnoreCase));
 
             // Characters 4 to 7 of the name become a dotted version. For example, "l2fp1004.hex"
             // gives "1004", which becomes "10.04".
-            firmware.FpBoot = firmwareFile?.FileName.Substring(4, 4).Insert(2, ".");
-            firmware.FpApp = firmwareFil2?.FileName.Substring(4, 4).Insert(2, ".");
-            firmware.WiFiApp = firmwareFile4?.FileName.Substring(4, 4).Insert(2, ".");
-            firmware.WiFiBoot = firmwareFile3?.FileName.Substring(4, 4).Insert(2, ".");
-            firmware.Chassis = firmwareFile6?.FileName.Substring(4, 4).Insert(2, ".");
+            firmware.FpBoot = fpBootFile?.FileName.Substring(4, 4).Insert(2, ".");
+            firmware.FpApp = fpAppFile?.FileName.Substring(4, 4).Insert(2, ".");
+            firmware.WiFiApp = wifiAppFile?.FileName.Substring(4, 4).Insert(2, ".");
+            firmware.WiFiBoot = wifiBootFile?.FileName.Substring(4, 4).Insert(2, ".");
+            firmware.Chassis = chassisFile?.FileName.Substring(4, 4).Insert(2, ".");
 
             // With no ".bin" file the chip version stays unset and the other parts are still
             // returned.
-            if (firmwareFile5 == null)
+            if (wifiChipFile == null)
             {
                 return firmware;
             }
 
-            string wifiChipFirmwareVersion = ExtractFirmwareVersionFromChipsetFirmwareFileName(firmwareFile5.FileName);
+            string wifiChipFirmwareVersion = ExtractFirmwareVersionFromChipsetFirmwareFileName(wifiChipFile.FileName);
             firmware.WiFiChip = wifiChipFirmwareVersion;
 
             return firmware;

@@ -121,11 +121,11 @@ namespace Veldafen.Site.Favorites
         {
             // Finds the add tile by its "+" letter. Remove(null) is a no-op when that tile is
             // absent, and only the first match is removed.
-            var thing =
+            var addFavoriteTile =
                 favoriteTilesCopy.FirstOrDefault(
                                                  tile => tile.Letter ==
                                                          AddFavoriteTileViewModel.ADD_FAVORITE_THEME_LETTER);
-            favoriteTilesCopy.Remove(thing);
+            favoriteTilesCopy.Remove(addFavoriteTile);
         }
 
         public ObservableCollection<Models.VeldafenTheme> ConvertToThemeCollection(

@@ -485,8 +485,8 @@ namespace Veldafen.ViewModels.ThemeDetailsPage
                 {
                     // Groups are matched by GroupNumberInt, so a group already in the theme is not
                     // added twice and keeps its existing entry.
-                    var isAlreadyInTheme = Theme.GroupsInTheme.FirstOrDefault(g => g.GroupNumberInt == group.GroupNumberInt);
-                    if (isAlreadyInTheme == null)
+                    var existingGroupInTheme = Theme.GroupsInTheme.FirstOrDefault(g => g.GroupNumberInt == group.GroupNumberInt);
+                    if (existingGroupInTheme == null)
                         Theme.GroupsInTheme.Add(group);
                 }
             }

@@ -55,12 +55,12 @@ namespace Veldafen.Services.Data.ThemeSync
                     {
                         KeyValuePair<VeldafenController, ObservableCollection<VeldafenTheme>> kvpOfSecondaryController = orderedControllerDictByMostValidThemes.ElementAt(affectedControllerIndex);
 
-                        bool areControllerPower2ThemeListSame = AreControllerThemesListSame(kvpOfPrincipalController.Value, kvpOfSecondaryController.Value);
+                        bool arePrincipalAndSecondaryThemeListsSame = AreControllerThemesListSame(kvpOfPrincipalController.Value, kvpOfSecondaryController.Value);
 
                         // Two empty lists compare as equal, so an empty list is required to earn
                         // no vote. Without this check, controllers that agree on having nothing
                         // could outvote a populated list.
-                        if (areControllerPower2ThemeListSame && kvpOfPrincipalController.Value.Count > 0)
+                        if (arePrincipalAndSecondaryThemeListsSame && kvpOfPrincipalController.Value.Count > 0)
                         {
                             controllerVotesDict[kvpOfPrincipalController.Key]++;
                             controllerVotesDict[kvpOfSecondaryController.Key]++;

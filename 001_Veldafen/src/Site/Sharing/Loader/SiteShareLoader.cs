@@ -50,9 +50,9 @@ namespace Veldafen.Site.Sharing.Loader
 
         protected override ILambdaResponse DeserializeAndStoreResponse(string responseStream)
         {
-            var deserializeObject = JsonConvert.DeserializeObject<GetSiteShareLambdaResponse>(responseStream);
-            StoreSiteInvitations(deserializeObject);
-            return deserializeObject;
+            var siteShareResponse = JsonConvert.DeserializeObject<GetSiteShareLambdaResponse>(responseStream);
+            StoreSiteInvitations(siteShareResponse);
+            return siteShareResponse;
         }
 
         /// <summary>
