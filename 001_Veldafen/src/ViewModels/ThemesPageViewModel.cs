@@ -824,13 +824,13 @@ namespace Veldafen.ViewModels
                 if (isSetupWizardInProgress)
                 {
                     ShouldShowModalBusyView = true;
-                    var schedule = await _sessionData.GetScheduleListOrchestratorAsync();
-                    if (schedule != null)
+                    var schedules = await _sessionData.GetScheduleListOrchestratorAsync();
+                    if (schedules != null)
                     {
                         VeldafenSchedule firstProgramWithNoEvents = null;
                         // Controllers are queried one schedule at a time and the loop stops at the
                         // first with no events, so later schedules are not fetched.
-                        foreach (var program in schedule)
+                        foreach (var program in schedules)
                         {
                             var programTimeline = await _sessionData.GetScheduleFromAllControllersAsync(program.ScheduleIndex);
 

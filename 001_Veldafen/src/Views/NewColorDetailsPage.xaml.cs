@@ -269,10 +269,10 @@ namespace Veldafen.Views
         /// </summary>
         SKPoint AdjustCoordinatesForMargins(SKPoint originalSkPoint)
         {
-            var horIncrement = (float)ColorSpectrumCanvas.Margin.HorizontalThickness;
-            var verticalIncrement = (float)ColorSpectrumCanvas.Margin.VerticalThickness; 
+            var horizontalMargin = (float)ColorSpectrumCanvas.Margin.HorizontalThickness;
+            var verticalMargin = (float)ColorSpectrumCanvas.Margin.VerticalThickness; 
 
-            return new SKPoint(originalSkPoint.X - horIncrement, originalSkPoint.Y - verticalIncrement);
+            return new SKPoint(originalSkPoint.X - horizontalMargin, originalSkPoint.Y - verticalMargin);
         }
     }
 }

@@ -673,11 +673,11 @@ namespace Veldafen.ViewModels.MainPage
             // removed, the change is saved, and the throw shows its name to the user.
             if (themeToTurnOnInSessionData != null) return;
 
-            var aName = selectedTheme?.Name;
+            var removedThemeName = selectedTheme?.Name;
             FavoriteTiles.Remove(selectedTheme);
             _favoritesRepo.SaveFavoritesIn(FavoriteTiles);
 
-            throw new Exception(AppResources.MainPage_SelectedFavoriteNoLongerExists_Text + aName);
+            throw new Exception(AppResources.MainPage_SelectedFavoriteNoLongerExists_Text + removedThemeName);
         }
 
         private async Task<VeldafenTheme> GetThemeFromRefreshedSessionData(VeldafenTheme themeToTurnOn)
@@ -868,9 +868,9 @@ namespace Veldafen.ViewModels.MainPage
                         controllersFromDb,
                         numberOfAttempts);
 
-                (var s,
+                (var responsiveDiscoveredControllers,
                         IEnumerable<VeldafenController> nonResponsiveDiscoveredControllers)
-                    = // s = responsive discovered controllers
+                    =
                     await controllerLoadingStrategy.CheckIfControllersAreResponsive(
                         controllersFromDiscovery,
                         numberOfAttempts);
@@ -878,7 +878,7 @@ namespace Veldafen.ViewModels.MainPage
                 // Responsive controllers are handled on every pass, so each retry adds only the
                 // ones that answered that time.
                 controllerLoadingStrategy.HandleResponsiveControllersFromDb(responsiveDbControllers);
-                await controllerLoadingStrategy.HandleResponsiveDiscoveredControllers(s);
+                await controllerLoadingStrategy.HandleResponsiveDiscoveredControllers(responsiveDiscoveredControllers);
                 
                 List<VeldafenController>
                     nonResponsiveDbControllersList = nonResponsiveDbControllers.ToList();
@@ -890,11 +890,11 @@ namespace Veldafen.ViewModels.MainPage
 
                 if (nonResponsiveControllers.Count > 0)
                 {
-                    bool controllersFoundAreNotResponsive =
+                    bool shouldCheckAgain =
                         await controllerLoadingStrategy.ShouldCheckIfControllersAreResponsiveAgain(
                             nonResponsiveControllers);
 
-                    if (!controllersFoundAreNotResponsive)
+                    if (!shouldCheckAgain)
                     {
                         await controllerLoadingStrategy.HandleNonResponsiveControllersFromDb(
                             nonResponsiveDbControllersList);

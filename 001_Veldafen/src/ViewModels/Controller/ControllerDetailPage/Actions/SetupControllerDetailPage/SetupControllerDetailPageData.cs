@@ -64,7 +64,7 @@ namespace Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.SetupContr
             SetControllerTo(controller);
             // The delete button is hidden only when the app is in Wi-Fi mode and the controller
             // responds; otherwise it is shown.
-            UpdateDeleteControllerButtonVisibilityAsync(controller.IsResponding, isVeldafenAppInWifiMode);
+            UpdateDeleteControllerButtonVisibility(controller.IsResponding, isVeldafenAppInWifiMode);
             // Firmware lookup must use the refreshed controller, so these two steps run in order.
             var updatedController = await UpdateControllerRssiAndConnectionInfo(controller);
             await UpdateControllerFirmwareInfo(updatedController);
@@ -78,7 +78,7 @@ namespace Veldafen.ViewModels.Controller.ControllerDetailPage.Actions.SetupContr
 
         protected override Task PerformAdditionalErrorCaseActions() => DoNothingMore();
 
-        private void UpdateDeleteControllerButtonVisibilityAsync(bool controllerIsResponding, bool isVeldafenAppInWiFiMode) =>
+        private void UpdateDeleteControllerButtonVisibility(bool controllerIsResponding, bool isVeldafenAppInWiFiMode) =>
             SetDeleteControllerButtonVisibilityTo(!isVeldafenAppInWiFiMode || !controllerIsResponding);
 
         /// <summary>
