@@ -26,8 +26,7 @@ namespace Veldafen.Site
             string content,
             int attempts = 5)
         {
-            var result = await PostCommandToControllerAsync(controller, apiCommand, content, attempts);
-            return result;
+            return await PostCommandToControllerAsync(controller, apiCommand, content, attempts);
         }
     }
 }

@@ -855,7 +855,7 @@ namespace Veldafen.ViewModels
         /// </summary>
         private Color ToggleDayOfTheWeekTextColor(DaysOfWeek dayOfTheWeek)
         {
-            if (Schedule.DaysOnOrOff[(int)dayOfTheWeek] == 1)
+            if (Schedule.DaysOnOrOff[(int)dayOfTheWeek] == DAY_IS_TOGGLED_ON)
             {
                 return Color.White;
             }

@@ -61,7 +61,7 @@ namespace Veldafen.ViewModels
         private async void OnBackButtonTapped()
         {
             // Goes back with null parameters, so the previous page gets no value from this screen.
-            await TestableGoBackAsyncWithParams.Invoke(NavigationService, (INavigationParameters)null, false, true);
+            await TestableGoBackAsyncWithParams.Invoke(NavigationService, null, false, true);
         }
 
         private async void NavigateToNewControllersPage()
@@ -76,13 +76,13 @@ namespace Veldafen.ViewModels
 
         private async void NavigateToDashboardPage()
         {
-            await TestableNavigateAsyncByString.Invoke(NavigationService, "NewVeldafenTabbedPage", (INavigationParameters)null, false, true);
+            await TestableNavigateAsyncByString.Invoke(NavigationService, "NewVeldafenTabbedPage", null, false, true);
         }
         #endregion
 
         private async void NavigateToNewShareSitePage()
         {
-            await TestableNavigateAsyncByString.Invoke(NavigationService, "NewShareSitePage", (INavigationParameters)null, false, true);
+            await TestableNavigateAsyncByString.Invoke(NavigationService, "NewShareSitePage", null, false, true);
         }
     }
 }

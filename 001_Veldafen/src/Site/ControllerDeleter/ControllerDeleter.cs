@@ -59,8 +59,7 @@ namespace Veldafen.Site.ControllerDeleter
         /// </summary>
         protected override ILambdaResponse DeserializeAndStoreResponse(string responseStream)
         {
-            var response = JsonConvert.DeserializeObject<DeleteControllerFromSiteLambdaResponse>(responseStream);
-            return response;
+            return JsonConvert.DeserializeObject<DeleteControllerFromSiteLambdaResponse>(responseStream);
         }
     }
 }

@@ -89,8 +89,7 @@ namespace Veldafen.Site.ControllerSetter
         /// </summary>
         protected override ILambdaResponse DeserializeAndStoreResponse(string responseStream)
         {
-            var response = JsonConvert.DeserializeObject<SetControllerLambdaResponse>(responseStream);
-            return response;
+            return JsonConvert.DeserializeObject<SetControllerLambdaResponse>(responseStream);
         }
 
         /// <summary>

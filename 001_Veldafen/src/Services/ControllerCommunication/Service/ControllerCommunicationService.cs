@@ -110,19 +110,19 @@ namespace Veldafen.Services.ControllerCommunication.Service
             const string cmd = "GetTimeDate";
             const string json = "";
 
-            JObject veldafenJsonString = new JObject();
+            JObject timeDateJson = new JObject();
             try
             {
                 VeldafenJsonResultBase veldafenResults = await PostCommandToControllerAsync(controller, cmd, json, attempts);
                 if (veldafenResults.CallWasSuccessful)
                 {
-                    veldafenJsonString = JObject.Parse(veldafenResults.JsonReturned);
+                    timeDateJson = JObject.Parse(veldafenResults.JsonReturned);
                 }
                 else
                 {
                     // A failure is reported to the caller as data rather than as an exception.
                     // Only exceptions raised in this block are logged and rethrown.
-                    veldafenJsonString = new JObject { { "exception", veldafenResults.JsonReturned ?? string.Empty } };
+                    timeDateJson = new JObject { { "exception", veldafenResults.JsonReturned ?? string.Empty } };
                 }
             }
             catch (Exception exception)
@@ -131,7 +131,7 @@ namespace Veldafen.Services.ControllerCommunication.Service
                 throw;
             }
 
-            return veldafenJsonString;
+            return timeDateJson;
         }
 
         public async Task<string> GetName(VeldafenController controller, int attempts = 5)
@@ -148,12 +148,12 @@ namespace Veldafen.Services.ControllerCommunication.Service
 
                 if (veldafenResults.CallWasSuccessful)
                 {
-                    JToken veldafenJsonString = JObject.Parse(veldafenResults.JsonReturned);
+                    JToken controllerNameJson = JObject.Parse(veldafenResults.JsonReturned);
 
-                    veldafenResults.ReturnedVeldafenData = (string) veldafenJsonString.SelectToken("Controller");
+                    veldafenResults.ReturnedVeldafenData = (string) controllerNameJson.SelectToken("Controller");
 
-                    JToken connectionType = veldafenJsonString.SelectToken("ConnType");
-                    JToken rssi = veldafenJsonString.SelectToken("RSSI");
+                    JToken connectionType = controllerNameJson.SelectToken("ConnType");
+                    JToken rssi = controllerNameJson.SelectToken("RSSI");
 
                     // The low-WiFi state is only refreshed when the response carries both ConnType
                     // and RSSI. Otherwise the controller's earlier values stay in place.
@@ -181,8 +181,7 @@ namespace Veldafen.Services.ControllerCommunication.Service
         internal async Task<VeldafenJsonResultBase> PostCommandToControllerAsync(VeldafenController controller, string apiCommand,
             string content, int attempts = 5)
         {
-            var result = await base.PostCommandToControllerAsync(controller, apiCommand, content, attempts);
-            return result;
+            return await base.PostCommandToControllerAsync(controller, apiCommand, content, attempts);
         }
 
         public async Task SetThemeGroups(VeldafenController controller, VeldafenTheme theme)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Veldafen.Models;
 using Veldafen.Models.Controller;
+using Veldafen.Services.Constants;
 using Veldafen.Services.ControllerCommunication.Service;
 using Veldafen.Services.Data.Controller;
 using Prism.Mvvm;
@@ -293,8 +294,8 @@ namespace Veldafen.Services.Data.Color
                     var color = new VeldafenColor
                     {
                         ColorId = i.ToString(),
-                        HueInt = 180,
-                        SaturationInt = 0
+                        HueInt = VeldafenConstants.UnusedColorHueSaturationCombo.Item1,
+                        SaturationInt = VeldafenConstants.UnusedColorHueSaturationCombo.Item2
                     };
                     ControllerColors.Add(color);
                 }
