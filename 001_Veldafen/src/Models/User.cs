@@ -334,12 +334,10 @@ namespace Veldafen.Models
         public object DependentLocality { get; set; }
 
         /// <summary>
-        /// Parsed as a whole number, so a postal code with letters, spaces or a dash throws, and
-        /// leading zeros are lost (for example "01234" becomes 1234).
+        /// Kept as sent, so a postal code with letters, spaces, a dash or leading zeros reads as is.
         /// </summary>
         [JsonProperty("postal_code")]
-        [JsonConverter(typeof(ParseStringConverter))]
-        public long PostalCode { get; set; }
+        public string PostalCode { get; set; }
 
         [JsonProperty("thoroughfare")]
         public string Thoroughfare { get; set; }
