@@ -26,6 +26,11 @@ namespace Veldafen.Services.Aws.WebSocket
 
             var mqttFactory = new MqttClientFactory();
             _mqttClient = mqttFactory.CreateMqttClient();
+            _mqttClient.ApplicationMessageReceivedAsync += e =>
+            {
+                ApplicationMessageReceived?.Invoke( this, e );
+                return Task.CompletedTask;
+            };
         }
 
         public async Task<MqttClientConnectResult> ConnectAsync( MqttClientOptions options )
