@@ -56,11 +56,11 @@ namespace Veldafen.Services.Aws.WebSocket
         {
             try
             {
-                await ConnectAsync(); //create a connection
-
-                // Cleared before subscribing, so only a reply to this request ends the wait, even one
-                // that comes during the publish call.
+                // Cleared before connecting, so a call that throws returns null and only a reply to
+                // this request ends the wait, even one that comes during the publish call.
                 _responseData = null;
+
+                await ConnectAsync(); //create a connection
 
                 // Subscribes before publishing, so a fast reply on this topic has a handler.
                 await _mqttClientWrapper.SubscribeAsync( $"com/hunter/FromDevice/Veldafen/{veldafenControllerSerialNumber}", MqttMessageReceivedAsync ); //subscribe to a topic
@@ -89,8 +89,9 @@ namespace Veldafen.Services.Aws.WebSocket
             {
                 var currentRequestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 // Options and the signed URL are rebuilt only when first needed or once
-                // Timeout has passed since they were built. The difference is in
-                // whole seconds, scaled to milliseconds, so 12 s becomes 12000.
+                // Timeout has passed since they were built; each call connects, since each
+                // call ends by disconnecting. The difference is in whole seconds, scaled to
+                // milliseconds, so 12 s becomes 12000.
                 if ( _mqttClientOptions is null || MqttConnectionExpired( ( currentRequestTimeStamp - _mqttRequestTimeStamp ) * 1000 ) )
                 {
                     // Signed from the credentials set by InitializeSigV4Parameters.
@@ -105,9 +106,9 @@ namespace Veldafen.Services.Aws.WebSocket
                             .Build();
 
                     _mqttRequestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-
-                    await _mqttClientWrapper.ConnectAsync( _mqttClientOptions );
                 }
+
+                await _mqttClientWrapper.ConnectAsync( _mqttClientOptions );
             }
             else
             {
