@@ -4,6 +4,7 @@
 using System;
 using Prism.Ioc;
 using Prism.Mvvm;
+using Prism.Services.Dialogs;
 using Xamarin.Forms;
 
 namespace Prism
@@ -89,7 +90,9 @@ namespace Prism.Ioc
         }
 
         /// <summary>Makes a dialog view reachable by the dialog service under its type name.</summary>
-        public static void RegisterDialog<TView, TViewModel>(this IContainerRegistry registry) where TView : View
+        public static void RegisterDialog<TView, TViewModel>(this IContainerRegistry registry)
+            where TView : View
+            where TViewModel : class, IDialogAware
         {
             ViewModelLocator.Register(typeof(TView), typeof(TViewModel));
         }

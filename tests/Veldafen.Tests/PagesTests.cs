@@ -20,7 +20,7 @@ namespace Veldafen.Tests
 
             public void RegisterForNavigation<TView, TViewModel>(Type viewModel) where TView : Page where TViewModel : class => Views.Add((typeof(TView), viewModel));
 
-            public void RegisterDialog<TView, TViewModel>(Type viewModel) where TView : View => Views.Add((typeof(TView), viewModel));
+            public void RegisterDialog<TView, TViewModel>(Type viewModel) where TView : View where TViewModel : class, Prism.Services.Dialogs.IDialogAware => Views.Add((typeof(TView), viewModel));
         }
 
         [Fact]

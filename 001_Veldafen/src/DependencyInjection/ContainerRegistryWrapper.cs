@@ -1,6 +1,7 @@
 using System;
 using Veldafen.DependencyInjection.Interfaces;
 using Prism.Ioc;
+using Prism.Services.Dialogs;
 using Xamarin.Forms;
 
 namespace Veldafen.DependencyInjection
@@ -33,7 +34,9 @@ namespace Veldafen.DependencyInjection
         /// <summary>
         /// Dialog views must derive from the Xamarin.Forms View type rather than Page.
         /// </summary>
-        public void RegisterDialog<TView, TViewModel>(Type viewModel) where TView : View
+        public void RegisterDialog<TView, TViewModel>(Type viewModel)
+            where TView : View
+            where TViewModel : class, IDialogAware
         {
             _containerRegistry.RegisterDialog<TView, TViewModel>();
         }

@@ -1,4 +1,5 @@
 using System;
+using Prism.Services.Dialogs;
 using Xamarin.Forms;
 
 namespace Veldafen.DependencyInjection.Interfaces
@@ -10,6 +11,6 @@ namespace Veldafen.DependencyInjection.Interfaces
     {
         void RegisterForNavigation<TView>() where TView : Page;
         void RegisterForNavigation<TView, TViewModel>(Type viewModel) where TView : Page where TViewModel : class;
-        void RegisterDialog<TView, TViewModel>(Type viewModel) where TView : View;
+        void RegisterDialog<TView, TViewModel>(Type viewModel) where TView : View where TViewModel : class, IDialogAware;
     }
 }
